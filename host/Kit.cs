@@ -1,0 +1,82 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Small helpers the scene builders share: each makes the objects and components that a Unity scene
+/// would hold, with blank placeholder art.
+/// </summary>
+public static class Kit
+{
+    public static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = new Vector3(x, y, 0f);
+        return go;
+    }
+
+    public static T Add<T>(GameObject go) where T : Component
+    {
+        return go.AddComponent<T>();
+    }
+
+    public static GameObject Prefab(string name)
+    {
+        return PlayerLoop.NewPrefab(name);
+    }
+
+    public static Sprite Sprite(string name)
+    {
+        return UnityEngine.Sprite.Create(name);
+    }
+
+    /// <summary>A canvas as the code hides it: Canvas and GraphicRaycaster enabled or not together.</summary>
+    public static GameObject Canvas(string name, GameObject parent = null, bool shown = true)
+    {
+        GameObject go = Obj(name, parent);
+        go.AddComponent<Canvas>().enabled = shown;
+        go.AddComponent<GraphicRaycaster>().enabled = shown;
+        return go;
+    }
+
+    public static Text Text(string name, GameObject parent, string text = "")
+    {
+        var t = Obj(name, parent).AddComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    public static Image Image(string name, GameObject parent)
+    {
+        var image = Obj(name, parent).AddComponent<Image>();
+        image.sprite = Sprite(name);
+        return image;
+    }
+
+    public static Button Button(string name, GameObject parent, params UnityAction[] onClick)
+    {
+        GameObject go = Obj(name, parent);
+        Image image = go.AddComponent<Image>();
+        image.sprite = Sprite(name);
+        var button = go.AddComponent<Button>();
+        button.image = image;
+        foreach (UnityAction action in onClick) button.onClick.AddListener(action);
+        return button;
+    }
+
+    public static Toggle Toggle(string name, GameObject parent, bool isOn, params UnityAction<bool>[] onChanged)
+    {
+        var toggle = Obj(name, parent).AddComponent<Toggle>();
+        toggle.isOn = isOn;
+        foreach (UnityAction<bool> action in onChanged) toggle.onValueChanged.AddListener(action);
+        return toggle;
+    }
+
+    public static AudioSource Audio(string name, GameObject parent)
+    {
+        var source = Obj(name, parent).AddComponent<AudioSource>();
+        source.clip = AudioClip.Create(name);
+        return source;
+    }
+}
