@@ -46,7 +46,7 @@ public class SelectedWeaponsPanel : MonoBehaviour
             }
             else
             {
-                weaponSelectSlots[w].transform.GetChild(0).SetParent(weaponSelectSlots[w].transform);
+                weapons[w].SetParent(weaponSelectSlots[w].transform);
                 weaponSelectSlots[w].SetActive(false);
             }
         }

@@ -1,7 +1,20 @@
-// Stand-in for Unity's engine: the EventSystems pointer handler interfaces and PointerEventData.
-// The host delivers the events by calling the handlers.
+// Stand-in for Unity's engine: the EventSystems pointer handler interfaces, PointerEventData and
+// UIBehaviour. The host delivers the events by calling the handlers.
 namespace UnityEngine.EventSystems
 {
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+
+    // No event processing: the host calls the handlers itself.
+    public class EventSystem : UIBehaviour
+    {
+    }
+
     public interface IEventSystemHandler
     {
     }
@@ -33,6 +46,10 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+
         public bool used { get; private set; }
 
         public void Use()
@@ -43,6 +60,11 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
+        public PointerEventData(EventSystem eventSystem)
+            : base(eventSystem)
+        {
+        }
+
         public Vector2 position;
         public GameObject pointerDrag;
         public GameObject pointerPress;

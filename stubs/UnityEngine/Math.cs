@@ -361,9 +361,9 @@ namespace UnityEngine
             {
                 deg += 360.0;
             }
-            if (deg >= 359.9999)
+            if (deg >= 359.9999 || deg == 0)
             {
-                deg = 0;
+                deg = 0; // also turns -0 into 0
             }
             return (float)deg;
         }

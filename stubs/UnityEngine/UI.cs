@@ -21,14 +21,6 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public class UIBehaviour : MonoBehaviour
-    {
-        public virtual bool IsActive()
-        {
-            return isActiveAndEnabled;
-        }
-    }
-
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
