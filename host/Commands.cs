@@ -91,10 +91,26 @@ public static class Commands
         Selectable s = go != null ? go.GetComponent<Selectable>() : null;
         if (s == null) return "no button or toggle " + name + "\n";
         if (!Reachable(s)) return name + " can't be pressed now\n";
-        if (s is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else if (s is Button button) button.onClick.Invoke();
+        Deliver(() =>
+        {
+            if (s is Toggle toggle) toggle.isOn = !toggle.isOn;
+            else if (s is Button button) button.onClick.Invoke();
+        });
         PlayerLoop.Step();
         return "";
+    }
+
+    /// <summary>An event handler that throws is logged, as Unity's event system does, and the game goes on.</summary>
+    static void Deliver(Action handlers)
+    {
+        try
+        {
+            handlers();
+        }
+        catch (Exception e)
+        {
+            PlayerLoop.LogException(e);
+        }
     }
 
     static string Drag(string name, string targetName)
@@ -104,10 +120,13 @@ public static class Commands
         IDropHandler drop = target != null ? target.GetComponent<IDropHandler>() : null;
         if (drop == null) return "nowhere to drop named " + targetName + "\n";
         var data = new PointerEventData(null) { pointerDrag = item };
-        item.GetComponent<IBeginDragHandler>().OnBeginDrag(data);
-        item.GetComponent<IDragHandler>()?.OnDrag(data);
-        drop.OnDrop(data);
-        item.GetComponent<IEndDragHandler>()?.OnEndDrag(data);
+        Deliver(() =>
+        {
+            item.GetComponent<IBeginDragHandler>().OnBeginDrag(data);
+            item.GetComponent<IDragHandler>()?.OnDrag(data);
+            drop.OnDrop(data);
+            item.GetComponent<IEndDragHandler>()?.OnEndDrag(data);
+        });
         PlayerLoop.Step();
         return "";
     }

@@ -22,6 +22,8 @@ public static class Program
         }
         SceneManager.AddScene("Tutorial Stage", StageScene.BuildTutorial);
         SceneManager.LoadScene("Main Menu");
+        // Unity runs the scene's first frame before any touch can reach it.
+        PlayerLoop.Step();
     }
 
     public static void Main()
