@@ -18,38 +18,41 @@ using Object = UnityEngine.Object;
 public static class MainMenuScene
 {
     // ---- The game's data, as the inspector holds it. Index i is item i of SaveManager's bit flags. ----
-    static readonly string[] WeaponNames = { "Blaster", "Scatter", "Repeater", "Railgun" };
+    static readonly string[] WeaponNames = { "爆能枪", "散射枪", "连发枪", "磁轨炮" };
     static readonly int[] WeaponDps = { 40, 55, 70, 90 };
     static readonly int[] WeaponCosts = { 0, 150, 300, 500 };
     static readonly string[] WeaponInfo =
     {
-        "A steady single shot.", "Three pellets in a fan.", "Fast shots, short reach.", "One slow, heavy shot."
+        "稳定的单发射击.", "扇形射出三颗弹丸.", "射速快，射程短.", "单发慢速重弹."
     };
-    static readonly string[] ShipNames = { "Arrow", "Falcon", "Viper", "Titan" };
+    static readonly string[] ShipNames = { "利箭", "猎鹰", "毒蛇", "泰坦" };
+    // The sprite names of the ships and trails (the art's names), in the order of the names above.
+    static readonly string[] ShipSpriteNames = { "Arrow", "Falcon", "Viper", "Titan" };
     static readonly int[] ShipCosts = { 0, 100, 250, 400 };
-    static readonly string[] TrailNames = { "Blue", "Red", "Green", "Gold" };
-    static readonly string[] TrailLengths = { "Short", "Medium", "Long", "Extra Long" };
+    static readonly string[] TrailNames = { "蓝色", "红色", "绿色", "金色" };
+    static readonly string[] TrailSpriteNames = { "Blue", "Red", "Green", "Gold" };
+    static readonly string[] TrailLengths = { "短", "中", "长", "超长" };
     static readonly int[] TrailCosts = { 0, 50, 100, 200 };
-    static readonly string[] AbilityNames = { "Overdrive", "Shield", "Slow Motion", "Rapid Fire", "Nova", "Time Stop", "Lifesteal" };
+    static readonly string[] AbilityNames = { "超载", "护盾", "慢动作", "急速射击", "新星爆发", "时间停止", "吸血" };
     static readonly int[] AbilityCosts = { 0, 100, 150, 200, 250, 300, 400 };
     static readonly string[] AbilityInfo =
     {
-        "Everything you fire hits harder for a while.", "Blocks incoming shots for a while.",
-        "Slows the whole arena down.", "Fires much faster for a while.", "A blast that clears the area.",
-        "Freezes time around you.", "Each kill heals you while it lasts."
+        "一段时间内，你的射击伤害更高.", "一段时间内，挡下飞来的子弹.",
+        "让整个战场慢下来.", "一段时间内，射速大幅提升.", "一次爆炸，清空周围的敌人.",
+        "冻结你周围的时间.", "持续期间，每次击杀都能回血."
     };
-    static readonly string[] TowerNames = { "Gun Tower", "Missile Tower", "Laser Tower" };
+    static readonly string[] TowerNames = { "机枪塔", "导弹塔", "激光塔" };
     static readonly int[] TowerCosts = { 0, 100, 250 };
     static readonly string[] TowerInfo =
     {
-        "A quick gun for any spot.", "Slow rockets that blast groups.", "A beam that melts what comes close."
+        "射速快，放在哪里都好用.", "慢速火箭弹，专炸成群的敌人.", "激光熔化一切靠近的敌人."
     };
     // Per tower, four levels each.
     static readonly int[][] TowerLevelCosts = { new[] { 100, 150, 250, 400 }, new[] { 150, 225, 350, 500 }, new[] { 200, 300, 450, 650 } };
     static readonly int[][] TowerLevelDps = { new[] { 10, 18, 30, 45 }, new[] { 15, 25, 40, 60 }, new[] { 20, 35, 55, 80 } };
     static readonly int[][] TowerLevelFireRates = { new[] { 2, 3, 4, 5 }, new[] { 1, 1, 2, 2 }, new[] { 5, 6, 8, 10 } };
     static readonly float[][] TowerLevelRanges = { new[] { 4f, 4.5f, 5f, 5.5f }, new[] { 5f, 5.5f, 6f, 6.5f }, new[] { 3.5f, 4f, 4.5f, 5f } };
-    static readonly string[] ControlModeNames = { "Classic", "Swapped" };
+    static readonly string[] ControlModeNames = { "经典", "左右互换" };
     static readonly int[] StageLevelRequired = { 0, 0, 0, 5 };
     static readonly int[][] StageMedalWaves = { new[] { 5, 10, 15, 20 }, new[] { 5, 10, 15, 20 }, new[] { 6, 12, 18, 24 }, new[] { 8, 16, 24, 32 } };
     static readonly float[] TrackSeconds = { 3f, 4f, 5f };
@@ -57,23 +60,23 @@ public static class MainMenuScene
     // Skill trees: index, cost, starter, parents (by index), description.
     static readonly (int index, int cost, bool starter, int[] parents, string info)[] OffensiveSkills =
     {
-        (1, 1, true, new int[0], "Special abilities last 25% longer."),
-        (2, 1, true, new int[0], "Barrels blast 25% wider and harder."),
-        (7, 1, true, new int[0], "Shots have a 2.5% chance to stun."),
-        (5, 2, false, new[] { 2 }, "Barrels come back twice as fast."),
-        (10, 2, false, new[] { 7 }, "Shots have a 5% chance to stun."),
-        (11, 2, false, new[] { 1 }, "Shots break through enemy shields."),
-        (12, 3, false, new[] { 10, 11 }, "Heavy shots, twice as fast."),
+        (1, 1, true, new int[0], "特殊能力持续时间延长25%."),
+        (2, 1, true, new int[0], "油桶爆炸范围和伤害提升25%."),
+        (7, 1, true, new int[0], "射击有2.5%几率击晕敌人."),
+        (5, 2, false, new[] { 2 }, "油桶重生速度翻倍."),
+        (10, 2, false, new[] { 7 }, "射击有5%几率击晕敌人."),
+        (11, 2, false, new[] { 1 }, "射击可以穿透敌人的护盾."),
+        (12, 3, false, new[] { 10, 11 }, "子弹更重，飞行速度翻倍."),
     };
     static readonly (int index, int cost, bool starter, int[] parents, string info)[] DefensiveSkills =
     {
-        (2, 1, true, new int[0], "Tower range and blasts +20%."),
-        (3, 1, true, new int[0], "Towers cost 20% less."),
-        (4, 1, true, new int[0], "Enemies that ram you hurt themselves."),
-        (5, 2, false, new[] { 2 }, "Tower range and blasts +50%."),
-        (8, 2, false, new[] { 3 }, "Tower damage +25%."),
-        (6, 2, false, new[] { 3, 4 }, "Tower fire rate +25%."),
-        (11, 3, false, new[] { 5, 8 }, "Heavy tower shots, twice as fast."),
+        (2, 1, true, new int[0], "炮塔射程和爆炸范围 +20%."),
+        (3, 1, true, new int[0], "炮塔价格降低20%."),
+        (4, 1, true, new int[0], "撞向你的敌人会伤到自己."),
+        (5, 2, false, new[] { 2 }, "炮塔射程和爆炸范围 +50%."),
+        (8, 2, false, new[] { 3 }, "炮塔伤害 +25%."),
+        (6, 2, false, new[] { 3, 4 }, "炮塔射速 +25%."),
+        (11, 3, false, new[] { 5, 8 }, "炮塔子弹更重，飞行速度翻倍."),
     };
 
     static HashSet<string> pressables;
@@ -328,7 +331,7 @@ public static class MainMenuScene
         tinted.Add(Kit.Image("Main Menu Panel", canvas));
         foreach (Button b in new[] { Btn("Play", canvas, menu.Play), Btn("Store", canvas, menu.Store), Btn("Options", canvas, menu.Options) })
             Kit.Add<RegularButtonSCC>(b.gameObject).buttonShadow = Kit.Add<Shadow>(b.gameObject);
-        Hint("Play Hint", canvas, "Tap Play to pick a stage.");
+        Hint("Play Hint", canvas, "点击开始，选择关卡.");
 
         var current = Kit.Add<MainMenuCurrentShip>(Kit.Obj("Current Ship", canvas));
         current.ship = Kit.Image("Ship Preview", current.gameObject);
@@ -339,8 +342,8 @@ public static class MainMenuScene
     }
 
     static Sprite[] shipSprites, trailSprites;
-    static Sprite[] ShipSprites { get { return shipSprites ?? (shipSprites = ShipNames.Select(n => Kit.Sprite("Ship " + n)).ToArray()); } }
-    static Sprite[] TrailSprites { get { return trailSprites ?? (trailSprites = TrailNames.Select(n => Kit.Sprite("Trail " + n)).ToArray()); } }
+    static Sprite[] ShipSprites { get { return shipSprites ?? (shipSprites = ShipSpriteNames.Select(n => Kit.Sprite("Ship " + n)).ToArray()); } }
+    static Sprite[] TrailSprites { get { return trailSprites ?? (trailSprites = TrailSpriteNames.Select(n => Kit.Sprite("Trail " + n)).ToArray()); } }
 
     /// <summary>A hint that HintObject shows while hints are on: the holder is a child so the HintObject keeps running.</summary>
     static void Hint(string name, GameObject parent, string text)
@@ -402,7 +405,7 @@ public static class MainMenuScene
         GameObject creditsPanel = Kit.Canvas("Credits Panel", options);
         var credits = Kit.Add<CreditsUI>(creditsPanel);
         credits.canvasGroup = Hidden(Kit.Add<CanvasGroup>(creditsPanel));
-        Kit.Text("Credits Text", creditsPanel, "Made by a small team. Thanks for playing!");
+        Kit.Text("Credits Text", creditsPanel, "由一个小团队制作. 感谢游玩!");
         Btn("Credits", options, credits.LoadCredits);
         Btn("Credits Back", creditsPanel, credits.BackToOptions);
 
@@ -410,7 +413,7 @@ public static class MainMenuScene
         GameObject clearPanel = Kit.Canvas("Clear Save Panel", options);
         var clear = Kit.Add<ClearSavePanel>(clearPanel);
         clear.canvasGroup = Hidden(Kit.Add<CanvasGroup>(clearPanel));
-        Kit.Text("Clear Save Question", clearPanel, "Delete all progress?");
+        Kit.Text("Clear Save Question", clearPanel, "确定删除所有进度吗?");
         Btn("Clear Save", options, clear.ShowPanel);
         Btn("Clear Save Confirm", clearPanel, clear.ClearSaveConfirm);
         Btn("Clear Save Cancel", clearPanel, clear.ClearSaveCancel);
@@ -440,7 +443,7 @@ public static class MainMenuScene
     {
         GameObject canvas = Kit.Canvas("Intro Canvas");
         var intro = Kit.Add<IntroTutorialCanvas>(canvas);
-        Kit.Text("Intro Text", canvas, "Welcome, pilot! Fly the tutorial first?");
+        Kit.Text("Intro Text", canvas, "欢迎你，飞行员! 要先玩一遍教程吗?");
         Btn("Intro Tutorial", canvas, () => selector.Select("Tutorial Stage"));
         Btn("Intro No", canvas, intro.No);
     }
@@ -490,8 +493,8 @@ public static class MainMenuScene
             button.levelInt = s;
             button.levelRequired = StageLevelRequired[s - 1];
             button.stageButton = Btn(stage, tile, () => selector.Select(stage));
-            button.stageName = Kit.Text(stage + " Name", tile, stage).gameObject;
-            button.highScoreInforText = Kit.Text(stage + " Best Label", tile, "Best wave").gameObject;
+            button.stageName = Kit.Text(stage + " Name", tile, "关卡 " + s).gameObject;
+            button.highScoreInforText = Kit.Text(stage + " Best Label", tile, "最高波数").gameObject;
             button.highScore = Kit.Text(stage + " Best", tile);
             button.levelRequiredText = Kit.Text(stage + " Lock", tile);
             button.medalRequirements = StageMedalWaves[s - 1].ToArray();
@@ -521,7 +524,7 @@ public static class MainMenuScene
 
         GameObject main = Panel("Store Main Panel", canvas, true);
         tinted.Add(Kit.Image("Store Panel", main));
-        Hint("Store Hint", main, "Items cost crystals, which enemies drop.");
+        Hint("Store Hint", main, "购买物品需要水晶，水晶由敌人掉落.");
         GameObject weapons = Panel("Weapon Panel", canvas, false);
         GameObject trails = Panel("Trail Panel", canvas, false);
         GameObject ships = Panel("Ship Panel", canvas, false);
@@ -554,12 +557,12 @@ public static class MainMenuScene
         store.abilityButtons = Items("Ability", abilities, AbilityNames, AbilityCosts, store.OnAbilitySelect);
         store.towerButtons = Items("Tower", towers, TowerNames, TowerCosts, store.OnTowerSelect);
         for (int i = 0; i < WeaponNames.Length; i++)
-            InfoBtn("Store Weapon " + (i + 1) + " Info", weapons, "Weapon", WeaponNames[i], WeaponInfo[i] + " " + WeaponDps[i] + " dps.");
+            InfoBtn("Store Weapon " + (i + 1) + " Info", weapons, "武器", WeaponNames[i], WeaponInfo[i] + " " + WeaponDps[i] + " dps.");
         for (int i = 0; i < AbilityNames.Length; i++)
-            InfoBtn("Store Ability " + (i + 1) + " Info", abilities, "Ability", AbilityNames[i], AbilityInfo[i]);
+            InfoBtn("Store Ability " + (i + 1) + " Info", abilities, "能力", AbilityNames[i], AbilityInfo[i]);
         for (int i = 0; i < TowerNames.Length; i++)
         {
-            InfoBtn("Store Tower " + (i + 1) + " Info", towers, "Tower", TowerNames[i], TowerInfo[i]);
+            InfoBtn("Store Tower " + (i + 1) + " Info", towers, "炮塔", TowerNames[i], TowerInfo[i]);
             TowerCard(i, store.towerButtons[i].button.gameObject);
         }
 
@@ -617,7 +620,7 @@ public static class MainMenuScene
     {
         get
         {
-            return towerSprites ?? (towerSprites = TowerNames.Select(n => Enumerable.Range(1, 4).Select(l => Kit.Sprite(n + " Lv" + l)).ToArray()).ToArray());
+            return towerSprites ?? (towerSprites = TowerPrefabs.Names.Select(n => Enumerable.Range(1, 4).Select(l => Kit.Sprite(n + " Lv" + l)).ToArray()).ToArray());
         }
     }
 
@@ -657,7 +660,7 @@ public static class MainMenuScene
         Btn("Towers", canvas, setup.TowerMenuToggle);
         Btn("Window Swap", canvas, setup.WindowSwap);
         Btn("Ship Setup Back", canvas, menu.BTPMFromShipSetup);
-        Hint("Ship Setup Hint", canvas, "Drag weapons into the slots to equip them.");
+        Hint("Ship Setup Hint", canvas, "把武器拖进槽位即可装备.");
 
         BuildUpgradeMenu(setup, canvas);
         BuildAbilityMenu(setup, canvas);

@@ -11,6 +11,8 @@ public static class TowerPrefabs
     // As the Main Menu's tower cards show them: per tower, four levels of cost (gold), damage per
     // second, shots per second and range. A shot does the level's dps over its fire rate.
     public static readonly string[] Names = { "Gun Tower", "Missile Tower", "Laser Tower" };
+    // The names the turret canvas shows over a crate (Names are the prefabs' and sprites' names).
+    public static readonly string[] DisplayNames = { "机枪塔", "导弹塔", "激光塔" };
     static readonly int[][] Costs = { new[] { 100, 150, 250, 400 }, new[] { 150, 225, 350, 500 }, new[] { 200, 300, 450, 650 } };
     static readonly int[][] Dps = { new[] { 10, 18, 30, 45 }, new[] { 15, 25, 40, 60 }, new[] { 20, 35, 55, 80 } };
     static readonly int[][] FireRates = { new[] { 2, 3, 4, 5 }, new[] { 1, 1, 2, 2 }, new[] { 5, 6, 8, 10 } };
@@ -35,7 +37,7 @@ public static class TowerPrefabs
         box.layer = StageScene.TurretLayer;
         Kit.Add<SpriteRenderer>(box).sprite = Kit.Sprite("Tower Crate");
         TurretBox turretBox = Kit.Add<TurretBox>(box);
-        turretBox.turretName = Names[tower];
+        turretBox.turretName = DisplayNames[tower];
         turretBox.turretPrefab = Turret(tower);
         turretBox.buyRange = 2.5f;
         turretBox.buildEffect = StageScene.Effect("Build Effect");

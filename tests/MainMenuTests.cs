@@ -170,7 +170,7 @@ public class MainMenuTests : GameTest
         Click("Cycle Ship"); // wraps past the unowned ones
         Assert.Equal(0, State.equipedShipIndex);
         Click("Cycle Trail");
-        Assert.Contains("Trail Length: 拖尾长度 Long", Do("show"));
+        Assert.Contains("Trail Length: 拖尾长度 长", Do("show"));
 
         Click("Abilities");
         Assert.DoesNotContain("Ability 2", Buttons()); // not owned
@@ -180,8 +180,8 @@ public class MainMenuTests : GameTest
         Assert.Equal(0f, Alpha("Ability 1 Check"));
         Click("Abilities", "Towers", "Tower 2", "Towers");
         string shown = Do("show");
-        Assert.Contains("Equipped Ability: Slow Motion", shown);
-        Assert.Contains("Equipped Tower: Missile Tower", shown);
+        Assert.Contains("Equipped Ability: 慢动作", shown);
+        Assert.Contains("Equipped Tower: 导弹塔", shown);
     }
 
     [Fact] // job 7
@@ -193,15 +193,15 @@ public class MainMenuTests : GameTest
         Click("Ship Setup");
         Assert.Equal("", Do("drag Weapon2 Slot2"));
         string shown = Do("wait 0.3", "show");
-        Assert.Contains("Slot 2 Weapon: Scatter", shown);
+        Assert.Contains("Slot 2 Weapon: 散射枪", shown);
         Assert.Contains("Slot 2 Dps: 55dps", shown);
         Assert.Contains("Average Dps: 48", shown);
         Assert.Contains("<equipedWeaponSecondIndex>1<", PlayerPrefs.GetString("save"));
 
         Do("drag Weapon1 Slot2", "wait 0.2"); // onto a full slot: they swap
         shown = Do("show");
-        Assert.Contains("Slot 1 Weapon: Scatter", shown);
-        Assert.Contains("Slot 2 Weapon: Blaster", shown);
+        Assert.Contains("Slot 1 Weapon: 散射枪", shown);
+        Assert.Contains("Slot 2 Weapon: 爆能枪", shown);
         Assert.Equal(1, State.equipedWeaponFirstIndex);
     }
 
@@ -215,7 +215,7 @@ public class MainMenuTests : GameTest
 
         Click("Ship Setup", "Towers");
         string shown = Do("show");
-        Assert.Contains("Selected Tower Name: Gun Tower", shown);
+        Assert.Contains("Selected Tower Name: 机枪塔", shown);
         Assert.Contains("Selected Tower Level: Lv1", shown);
         Click("Previous Level"); // wraps to the top level
         shown = Do("show");
@@ -233,7 +233,7 @@ public class MainMenuTests : GameTest
         Do("wait 0.3");
         Click("Ship Setup", "Towers", "Tower 2");
         string shown = Do("show");
-        Assert.Contains("Selected Tower Name: Missile Tower", shown);
+        Assert.Contains("Selected Tower Name: 导弹塔", shown);
         Assert.Contains("Selected Tower Level: Lv1", shown);
         Assert.Contains("Selected Tower Cost: 150 gold", shown);
         Assert.Contains("Selected Tower Dps: 15", shown);
@@ -249,8 +249,8 @@ public class MainMenuTests : GameTest
         Do("wait 0.1");
         Click("Store", "Store Weapons", "Store Weapon 2 Info");
         string shown = Do("show");
-        Assert.Contains("Info Item: Weapon: Scatter", shown);
-        Assert.Contains("Info Text: Three pellets in a fan. 55 dps.", shown);
+        Assert.Contains("Info Item: 武器: 散射枪", shown);
+        Assert.Contains("Info Text: 扇形射出三颗弹丸. 55 dps.", shown);
         Click("Info Close");
         Assert.DoesNotContain("Info Item:", Do("show"));
         Assert.DoesNotContain("Info Close", Buttons());
@@ -274,7 +274,7 @@ public class MainMenuTests : GameTest
         Assert.DoesNotContain("Play Hint Text:", shown);
 
         Click("Controls", "Control Mode 2");
-        Assert.Contains("Control Mode Name: Swapped", Do("show"));
+        Assert.Contains("Control Mode Name: 左右互换", Do("show"));
         Assert.Equal(1, State.controlMode);
         Assert.Equal(1f, Alpha("Control Mode 2 Check"));
         Click("Controls Back", "Credits");
@@ -291,7 +291,7 @@ public class MainMenuTests : GameTest
         shown = Do("show");
         Assert.Contains("Quality Text: 画质-低", shown);
         Assert.Contains("Hints Text: 菜单提示 - 关", shown);
-        Assert.Contains("Control Mode Name: Swapped", shown);
+        Assert.Contains("Control Mode Name: 左右互换", shown);
     }
 
     [Fact] // job 11
@@ -320,7 +320,7 @@ public class MainMenuTests : GameTest
         Assert.Contains("<crystals>0<", PlayerPrefs.GetString("save"));
         Assert.Equal(0, State.equipedWeaponFirstIndex); // the weapon no longer owned goes back
         Click("Options Back", "Ship Setup");
-        Assert.Contains("Slot 1 Weapon: Blaster", Do("show"));
+        Assert.Contains("Slot 1 Weapon: 爆能枪", Do("show"));
     }
 
     [Fact] // job 12
@@ -328,6 +328,8 @@ public class MainMenuTests : GameTest
     {
         State.bestWaves[0] = 12;
         SaveManager.Instance.Save("save");
+        PlayerPrefs.Save();
+        Program.Boot(); // the stage tiles read the record when the menu starts
         SaveManager save = SaveManager.Instance;
         GameManager game = GameManager.gameManagerInstance;
         Do("wait 0.1");

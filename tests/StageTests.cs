@@ -232,7 +232,7 @@ public class StageTests : GameTest
         TurretManager manager = Find<TurretManager>();
         Assert.Equal(3, manager.turretBoxList.Count);
         TurretBox box = manager.turretBoxList[0];
-        Assert.Equal("Gun Tower", box.turretName);
+        Assert.Equal("机枪塔", box.turretName);
         player.gold = 1000;
 
         for (float t = 0f; (box.transform.position - player.transform.position).magnitude > 1.5f && t < 5f; t += PlayerLoop.StepSeconds)

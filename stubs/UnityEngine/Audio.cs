@@ -24,29 +24,24 @@ namespace UnityEngine
         public AudioClip clip;
         public AudioMixerGroup outputAudioMixerGroup;
         public bool mute;
-        public bool loop;
-        public float volume = 1f;
-        public float pitch = 1f;
         [NonSerialized] bool playing;
-        [NonSerialized] bool paused;
         [NonSerialized] float startTime;
-        [NonSerialized] float pausedAt;
 
-        // Set by Play; cleared by Stop, by Pause, or once a non-looping clip has run its length
+        // Set by Play; cleared by Stop, or once the clip has run its length
         // (in unscaled time, as audio ignores Time.timeScale). Without a clip it stays set until Stop.
         public bool isPlaying
         {
             get
             {
-                if (!playing || paused)
+                if (!playing)
                 {
                     return false;
                 }
-                if (clip == null || loop || pitch == 0f)
+                if (clip == null)
                 {
                     return true;
                 }
-                float elapsed = (Time.unscaledTime - startTime) * Math.Abs(pitch);
+                float elapsed = Time.unscaledTime - startTime;
                 return elapsed >= 0f && elapsed < clip.length;
             }
         }
@@ -54,41 +49,12 @@ namespace UnityEngine
         public void Play()
         {
             playing = true;
-            paused = false;
             startTime = Time.unscaledTime;
         }
 
         public void Stop()
         {
             playing = false;
-            paused = false;
-        }
-
-        public void Pause()
-        {
-            if (isPlaying)
-            {
-                paused = true;
-                pausedAt = Time.unscaledTime;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (paused)
-            {
-                paused = false;
-                startTime += Time.unscaledTime - pausedAt;
-            }
-        }
-
-        // One-shots overlap the source's own clip and leave isPlaying alone.
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
         }
     }
 }
@@ -114,11 +80,6 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value)
         {
             return values.TryGetValue(name, out value);
-        }
-
-        public bool ClearFloat(string name)
-        {
-            return values.Remove(name);
         }
     }
 

@@ -11,12 +11,10 @@ namespace UnityEngine
         internal bool activeSelfField = true;
         internal bool keptOnLoad;
         internal bool isPrefab;
-        internal bool alive;
         public string tag = "Untagged";
         public int layer;
 
         public Transform transform { get; }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
 
@@ -28,11 +26,6 @@ namespace UnityEngine
             transform = new Transform();
             Attach(transform);
             if (adopt) PlayerLoop.Adopt(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         public bool activeSelf { get { return activeSelfField; } }
@@ -82,12 +75,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
@@ -123,13 +110,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            var found = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent) found.AddRange(t.gameObject.GetComponents<T>());
-            return found.ToArray();
-        }
-
         public static GameObject Find(string name)
         {
             return PlayerLoop.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -139,8 +119,6 @@ namespace UnityEngine
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

@@ -42,11 +42,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, null, null, parent);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return Cloner.Instantiate(original, null, null, parent, instantiateInWorldSpace);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return Cloner.Instantiate(original, position, rotation, null);
@@ -80,8 +75,6 @@ namespace UnityEngine
             return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         }
 
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
@@ -99,7 +92,7 @@ namespace UnityEngine
     /// <summary>Deep copies of GameObject trees as Unity's Instantiate makes them.</summary>
     static class Cloner
     {
-        public static T Instantiate<T>(T original, Vector3? position, Quaternion? rotation, Transform parent, bool worldSpace = false) where T : Object
+        public static T Instantiate<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component).gameObject;
@@ -107,7 +100,7 @@ namespace UnityEngine
             GameObject copy = CopyTree(source, map);
             copy.name = source.name + "(Clone)";
             Transform t = copy.transform;
-            if (parent != null) t.SetParent(parent, worldSpace);
+            if (parent != null) t.SetParent(parent, false);
             if (position.HasValue)
             {
                 t.position = position.Value;

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity;
         public float mass = 1f;
         public float gravityScale = 1f;
         public float drag;
@@ -22,8 +21,6 @@ namespace UnityEngine
             get { return transform.position; }
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
         }
-
-        public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
 
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
@@ -97,34 +94,25 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point;
-        public Vector2 normal;
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
-        public ContactPoint2D GetContact(int index) { return contacts[index]; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = ~0;
         static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
@@ -164,9 +152,9 @@ namespace UnityEngine
                 return;
             }
             Vector2 point = (a.Center + b.Center) / 2f;
-            var contacts = new[] { new ContactPoint2D { point = point, normal = (a.Center - b.Center).normalized } };
-            Notify(a, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a, contacts = contacts });
-            Notify(b, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b, contacts = contacts });
+            var contacts = new[] { new ContactPoint2D { point = point } };
+            Notify(a, "OnCollisionEnter2D", new Collision2D { collider = b, contacts = contacts });
+            Notify(b, "OnCollisionEnter2D", new Collision2D { collider = a, contacts = contacts });
         }
 
         static void Notify(Collider2D c, string message, object arg)
@@ -194,16 +182,6 @@ namespace UnityEngine
             return Mathf.Abs(d.x) <= ea.x + eb.x && Mathf.Abs(d.y) <= ea.y + eb.y;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-        {
-            return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            return Raycast(origin, direction, distance, DefaultRaycastLayers);
-        }
-
         /// <summary>The nearest collider on the ray; a ray that starts inside a collider hits it at once, as in Unity.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
@@ -217,7 +195,7 @@ namespace UnityEngine
                 if (t < 0f || t > distance || t >= bestDistance) continue;
                 bestDistance = t;
                 Vector2 point = origin + dir * t;
-                best = new RaycastHit2D { collider = c, point = point, distance = t, normal = (point - c.Center).normalized };
+                best = new RaycastHit2D { collider = c, point = point, distance = t };
             }
             return best;
         }

@@ -29,7 +29,7 @@ namespace UnityEngine
         static readonly List<GameObject> live = new List<GameObject>();
         static readonly List<(Object obj, float due)> doomed = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        static bool building, inFrame;
+        static bool building;
         static string pendingScene;
         static AsyncOperation pendingLoad;
 
@@ -50,7 +50,7 @@ namespace UnityEngine
             doomed.Clear();
             Errors.Clear();
             pendingScene = null;
-            building = inFrame = false;
+            building = false;
             Time.Reset();
             Input.Reset();
             Screen.Reset();
@@ -77,7 +77,6 @@ namespace UnityEngine
 
         public static void Step()
         {
-            inFrame = true;
             Time.Advance(StepSeconds);
             Input.BeginFrame();
             RunStarts();
@@ -93,7 +92,6 @@ namespace UnityEngine
                 foreach (Coroutine c in b.coroutines.ToList()) if (!b.destroyed) c.Tick();
             foreach (MonoBehaviour b in Behaviours()) if (Ready(b)) Send(b, "LateUpdate");
             EndFrame();
-            inFrame = false;
         }
 
         static bool Ready(MonoBehaviour b) { return !b.destroyed && b.started && b.isActiveAndEnabled; }

@@ -22,12 +22,6 @@ namespace UnityEngine
         {
             this.name = name;
         }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            color = source.color;
-        }
     }
 
     public class Renderer : Component
@@ -44,24 +38,11 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
         public float startWidth = 1f;
         public float endWidth = 1f;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { Array.Resize(ref positions, Math.Max(0, value)); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
-            positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return positions[index];
         }
     }
 
@@ -75,51 +56,23 @@ namespace UnityEngine
     {
         Color startColor = Color.white;
         float rateOverTime = 10f;
-        [NonSerialized] bool playing;
-
-        // Set by Play, cleared by Stop (a stand-in emits nothing).
-        public bool isPlaying => playing;
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
+        [NonSerialized] bool playing;
+
+        // A stand-in emits nothing; it only knows whether it plays.
+        public bool isPlaying => playing;
+
         public void Play()
         {
-            Play(true);
-        }
-
-        public void Play(bool withChildren)
-        {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p.playing = true;
-            }
+            playing = true;
         }
 
         public void Stop()
         {
-            Stop(true);
-        }
-
-        public void Stop(bool withChildren)
-        {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p.playing = false;
-            }
-        }
-
-        public void Clear()
-        {
-        }
-
-        IEnumerable<ParticleSystem> Systems(bool withChildren)
-        {
-            if (!withChildren || gameObject == null)
-            {
-                return new[] { this };
-            }
-            return GetComponentsInChildren<ParticleSystem>(true);
+            playing = false;
         }
 
         // Like Unity's modules: small structs whose setters write into their particle system.
@@ -193,11 +146,6 @@ namespace UnityEngine
             state = stateName;
         }
 
-        public void Play(string stateName, int layer)
-        {
-            state = stateName;
-        }
-
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
@@ -213,15 +161,10 @@ namespace UnityEngine
             return bools.TryGetValue(name, out bool v) && v;
         }
 
-        // A trigger stays set (GetBool sees it) until ResetTrigger; there is no state machine to consume it.
+        // A trigger stays set (GetBool sees it); there is no state machine to consume it.
         public void SetTrigger(string name)
         {
             bools[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            bools[name] = false;
         }
     }
 
@@ -230,10 +173,6 @@ namespace UnityEngine
         public static Color color = Color.white;
 
         public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
-
-        public static void DrawLine(Vector3 from, Vector3 to)
         {
         }
     }
@@ -245,53 +184,12 @@ namespace UnityEngine
             Console.Out.WriteLine(message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.Out.WriteLine("Warning: " + message);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
-        }
-
         public static void LogError(object message)
         {
             Console.Out.WriteLine("Error: " + message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
-        public static void LogException(Exception exception)
-        {
-            PlayerLoop.LogException(exception);
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
         public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }
     }
@@ -299,12 +197,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         int mask;
-
-        public int value
-        {
-            get { return mask; }
-            set { mask = value; }
-        }
 
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
@@ -346,8 +238,6 @@ namespace UnityEngine
                 Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
             }
         }
-
-        public int length => m_Keys.Length;
 
         public float Evaluate(float time)
         {
@@ -396,9 +286,5 @@ namespace UnityEngine.Rendering
     // FloatingEnemy and LaserEnemy import this namespace without using a type from it.
     public enum ShadowCastingMode
     {
-        Off,
-        On,
-        TwoSided,
-        ShadowsOnly
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -28,8 +27,6 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { PlayerLoop.RequestScene(Find(sceneName).name); }
 
-        public static void LoadScene(int sceneBuildIndex) { PlayerLoop.RequestScene(scenes[sceneBuildIndex].name); }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
@@ -37,8 +34,6 @@ namespace UnityEngine.SceneManagement
             PlayerLoop.RequestScene(name, op);
             return op;
         }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(scenes[sceneBuildIndex].name); }
 
         static (string name, Action build) Find(string sceneName)
         {
@@ -51,8 +46,7 @@ namespace UnityEngine.SceneManagement
         internal static void Build(string sceneName)
         {
             int i = scenes.FindIndex(s => s.name == sceneName);
-            active = new Scene { name = sceneName, buildIndex = i };
-            Time.SceneLoaded();
+            active = new Scene { name = sceneName };
             PlayerLoop.BeginBuild();
             try
             {

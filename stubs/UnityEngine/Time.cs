@@ -11,10 +11,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get { return PlayerLoop.StepSeconds * timeScale; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
-        static float levelLoadTime;
 
         internal static void Advance(float step)
         {
@@ -25,12 +22,10 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void SceneLoaded() { levelLoadTime = time; }
-
         internal static void Reset()
         {
             timeScale = 1f;
-            deltaTime = unscaledDeltaTime = time = unscaledTime = levelLoadTime = 0f;
+            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
             frameCount = 0;
         }
     }
@@ -38,31 +33,24 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate = -1;
-        public static bool isMobilePlatform { get { return true; } }
-        public static string persistentDataPath { get { return System.IO.Path.GetTempPath(); } }
-        public static void Quit() { }
-        public static void OpenURL(string url) { }
     }
 
     public struct Resolution
     {
         public int width;
         public int height;
-        public int refreshRate;
     }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen = true;
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate = 0)
         {
             width = w;
             height = h;
-            fullScreen = full;
         }
 
         internal static void Reset()
@@ -72,13 +60,9 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -107,10 +91,6 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
     }

@@ -2,7 +2,6 @@
 // Shadow, GraphicRaycaster). They hold their state; nothing is drawn.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -15,28 +14,23 @@ namespace UnityEngine
         public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class Graphic : UIBehaviour
+    public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
     }
 
-    public class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         float m_FillAmount = 1f;
@@ -49,7 +43,7 @@ namespace UnityEngine.UI
     }
 
     // Plain tint state; no transitions are animated.
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         public Graphic targetGraphic;
         bool m_Interactable = true;
@@ -65,34 +59,9 @@ namespace UnityEngine.UI
             get { return targetGraphic as Image; }
             set { targetGraphic = value; }
         }
-
-        // As in Unity: interactable, and every CanvasGroup above lets interaction through
-        // (up to one with ignoreParentGroups).
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable)
-            {
-                return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-                {
-                    if (g.enabled && !g.interactable)
-                    {
-                        return false;
-                    }
-                    if (g.enabled && g.ignoreParentGroups)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return true;
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -104,21 +73,10 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
-        }
-
-        // A click as Unity's EventSystem delivers it: only to an active, interactable button.
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            m_OnClick.Invoke();
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -135,11 +93,6 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
-        }
-
         void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value)
@@ -152,28 +105,14 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(m_IsOn);
             }
         }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            isOn = !isOn;
-        }
     }
 
-    public class BaseMeshEffect : UIBehaviour
-    {
-    }
-
-    public class Shadow : BaseMeshEffect
+    public class Shadow : MonoBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance = new Vector2(1f, -1f);
     }
 
-    public class GraphicRaycaster : UIBehaviour
+    public class GraphicRaycaster : MonoBehaviour
     {
     }
 }
