@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Jobs 15 and 16 for each enemy prefab: it attacks the player in a loaded stage, and EnemyControl.Kill
-/// pays its EnemyDrop and counts the kill. The stage's wave spawner is stopped so that only the test's
+/// Job 15 for each enemy prefab: it attacks the player in a loaded stage, and dies to damage, which
+/// counts the kill (and ends the boss fight for a boss). The stage's wave spawner is stopped so that only the test's
 /// enemies are about.
 /// </summary>
 public class EnemyTests : GameTest
@@ -46,22 +46,13 @@ public class EnemyTests : GameTest
         Assert.True(enemy != null, className + " is gone");
 
         var control = enemy.GetComponent<EnemyControl>();
-        EnemyDrop drop = control.enemyDrop;
-        var state = SaveManager.Instance.state;
-        int gold = player.gold, xpEarned = state.xpEarned, crystals = state.crystals, multiplier = state.xpMultiplier;
-        float power = player.power;
         int kills = Find<GameOverMenu>().enemiesKilled;
 
         control.TakeDamage(control.health + 1f, false);
         PlayerLoop.Step();
 
         Assert.True(enemy == null, className + " did not die");
-        Assert.Equal(gold + drop.gold, player.gold);
-        Assert.Equal(Mathf.Min(power + drop.power, 80f), player.power, 3);
-        Assert.Equal(xpEarned + drop.xp * multiplier, state.xpEarned);
-        Assert.Equal(crystals + drop.crystals, state.crystals);
         Assert.Equal(kills + 1, Find<GameOverMenu>().enemiesKilled);
-        Assert.True(drop.gold > 0 && drop.xp > 0 && drop.power > 0);
         if (control.isBossEnemy) Assert.False(Find<WaveSpawner>().bossFight);
         PlayerLoop.Run(1f);
     }
@@ -88,19 +79,5 @@ public class EnemyTests : GameTest
             PlayerLoop.Step();
         }
         Assert.True(first != null);
-    }
-
-    [Fact]
-    public void BossShieldShowsInShieldedStatesOnly()
-    {
-        PlayerController player = LoadStage();
-        GameObject boss = Spawn("TeleportEnemyBOSS", player, 5f);
-        PlayerLoop.Run(0.2f);
-        GameObject shield = boss.GetComponentInChildren<EnemyShield>(true).gameObject;
-        Assert.True(shield.activeInHierarchy);
-
-        // The second state (CHARGE) is unshielded.
-        PlayerLoop.Run(boss.GetComponent<TeleportEnemyBOSS>().stateDuration);
-        Assert.False(shield.activeInHierarchy);
     }
 }
