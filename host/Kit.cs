@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -71,6 +72,26 @@ public static class Kit
         toggle.isOn = isOn;
         foreach (UnityAction<bool> action in onChanged) toggle.onValueChanged.AddListener(action);
         return toggle;
+    }
+
+    /// <summary>The scene's fader: a black image, its raycast blocker off, and hidden loading graphics.</summary>
+    public static SceneFader Fader(AudioMixer mixer, bool loadingMainMenu)
+    {
+        GameObject canvas = Canvas("Scene Fader");
+        var fader = canvas.AddComponent<SceneFader>();
+        fader.blockRaycast = canvas.GetComponent<GraphicRaycaster>();
+        fader.blockRaycast.enabled = false;
+        fader.image = Image("Fade Image", canvas);
+        fader.image.color = Color.black;
+        fader.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        fader.masterMixerGroup = mixer;
+        fader.loadingMainMenu = loadingMainMenu;
+        fader.loadingGraphics = Obj("Loading Graphics", canvas);
+        fader.loadingBar = Image("Loading Bar", fader.loadingGraphics);
+        fader.loadingPercentage = Text("Loading Percentage", fader.loadingGraphics);
+        fader.loadingInstanceNumber = Text("Loading Instance Number", fader.loadingGraphics);
+        fader.loadingGraphics.SetActive(false);
+        return fader;
     }
 
     public static AudioSource Audio(string name, GameObject parent)

@@ -277,22 +277,7 @@ public static class MainMenuScene
 
     static LevelSelector BuildFader(AudioMixer mixer)
     {
-        GameObject canvas = Kit.Canvas("Fader Canvas");
-        var fader = Kit.Add<SceneFader>(canvas);
-        fader.blockRaycast = canvas.GetComponent<GraphicRaycaster>();
-        fader.blockRaycast.enabled = false;
-        fader.image = Kit.Image("Fade", canvas);
-        fader.image.color = Color.black;
-        fader.image.raycastTarget = false;
-        fader.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        fader.masterMixerGroup = mixer;
-        GameObject loading = Kit.Obj("Loading", canvas);
-        fader.loadingGraphics = loading;
-        fader.loadingBar = Kit.Image("Loading Bar", loading);
-        fader.loadingPercentage = Kit.Text("Loading Percentage", loading);
-        fader.loadingInstanceNumber = Kit.Text("Loading Instance", loading);
-        loading.SetActive(false);
-
+        SceneFader fader = Kit.Fader(mixer, false);
         var selector = Kit.Add<LevelSelector>(Kit.Obj("Level Selector"));
         selector.fader = fader;
         return selector;

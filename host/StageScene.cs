@@ -228,7 +228,7 @@ public static class StageScene
             Hud();
             Controls();
             Pause();
-            Fader();
+            Kit.Fader(Mixer, true);
             BuildMusic();
             Abilities();
             Background();
@@ -484,23 +484,6 @@ public static class StageScene
 
             Kit.Button("Pause Button", hud, p.PauseGame);
             gameOverMenu.playerHudCanvasGroup = hudGroup;
-        }
-
-        void Fader()
-        {
-            GameObject canvas = Kit.Canvas("Scene Fader");
-            SceneFader fader = Kit.Add<SceneFader>(canvas);
-            fader.blockRaycast = canvas.GetComponent<GraphicRaycaster>();
-            fader.blockRaycast.enabled = false;
-            fader.image = Kit.Image("Fade Image", canvas);
-            fader.image.color = Color.black;
-            fader.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-            fader.masterMixerGroup = Mixer;
-            fader.loadingMainMenu = true;
-            fader.loadingGraphics = Hidden(Kit.Obj("Loading Graphics", canvas));
-            fader.loadingBar = Kit.Image("Loading Bar", fader.loadingGraphics);
-            fader.loadingPercentage = Kit.Text("Loading Percentage", fader.loadingGraphics);
-            fader.loadingInstanceNumber = Kit.Text("Loading Instance Number", fader.loadingGraphics);
         }
 
         void BuildMusic()
