@@ -33,13 +33,13 @@ public static class MainMenuScene
     static readonly string[] TrailSpriteNames = { "Blue", "Red", "Green", "Gold" };
     static readonly string[] TrailLengths = { "短", "中", "长", "超长" };
     static readonly int[] TrailCosts = { 0, 50, 100, 200 };
-    static readonly string[] AbilityNames = { "超载", "护盾", "慢动作", "急速射击", "新星爆发", "时间停止", "吸血" };
+    static readonly string[] AbilityNames = { "轻微减速", "减速", "慢动作", "强力减速", "极限减速", "时间凝滞", "吸血" };
     static readonly int[] AbilityCosts = { 0, 100, 150, 200, 250, 300, 400 };
     static readonly string[] AbilityInfo =
     {
-        "一段时间内，你的射击伤害更高.", "一段时间内，挡下飞来的子弹.",
-        "让整个战场慢下来.", "一段时间内，射速大幅提升.", "一次爆炸，清空周围的敌人.",
-        "冻结你周围的时间.", "持续期间，每次击杀都能回血."
+        "一段时间内，整个战场的速度降到 90%.", "一段时间内，整个战场的速度降到 75%.",
+        "一段时间内，整个战场的速度降到一半.", "一段时间内，整个战场的速度降到 40%.", "一段时间内，整个战场的速度降到 30%.",
+        "一段时间内，整个战场的速度降到 20%.", "持续期间，每次击杀都能回血."
     };
     static readonly string[] TowerNames = { "机枪塔", "导弹塔", "激光塔" };
     static readonly int[] TowerCosts = { 0, 100, 250 };

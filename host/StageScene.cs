@@ -58,9 +58,8 @@ public static class StageScene
     static readonly float[] WeaponLifetimes = { 1.5f, 1.2f, 0.5f, 1.5f };
     const int Explosive = 1, Piercing = 3;
 
-    /// <summary>Per ability of the Main Menu, the time scale it sets while it runs (1: none): Slow Motion halves time.</summary>
-    static readonly float[] AbilityTimeScales = { 1f, 1f, 0.5f, 1f, 1f, 1f, 1f };
-    public const int SlowMotionAbility = 2;
+    /// <summary>Per ability of the Main Menu, the time scale it sets while it runs, as its store text says; the last heals on kills instead.</summary>
+    static readonly float[] AbilityTimeScales = { 0.9f, 0.75f, 0.5f, 0.4f, 0.3f, 0.2f, 1f };
 
     /// <summary>The Main Menu's stage buttons show these medal requirements; the tutorial's are its own.</summary>
     static readonly int[][] MedalWaves =

@@ -23,8 +23,7 @@ public class EnemyDrop : MonoBehaviour
         }
 
         player.gold += gold;
-        // 80 is a full power bar; anything above it would be lost anyway.
-        player.power = Mathf.Min(player.power + power, 80);
+        player.power += power;
 
         // xpMultiplier follows the kill streak (x1 to x5, kept by PlayerHud).
         int xpGained = xp * SaveManager.Instance.state.xpMultiplier;

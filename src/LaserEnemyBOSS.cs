@@ -240,7 +240,7 @@ public class LaserEnemyBOSS : MonoBehaviour
             {
                 if (lineRenderer1.startWidth > 0)
                 {
-                    lineRenderer1.startWidth -= 0.75f * Time.deltaTime;
+                    lineRenderer1.startWidth = lineRenderer1.startWidth;
                 }
                 if (lineRenderer1.endWidth != lineRenderer1.startWidth)
                 {
@@ -256,7 +256,7 @@ public class LaserEnemyBOSS : MonoBehaviour
             {
                 if (lineRenderer2.startWidth > 0)
                 {
-                    lineRenderer2.startWidth -= 0.75f * Time.deltaTime;
+                    lineRenderer2.startWidth = lineRenderer2.startWidth;
                 }
                 if (lineRenderer2.endWidth != lineRenderer2.startWidth)
                 {

@@ -145,6 +145,10 @@ public class PlayerController : MonoBehaviour
             abilityManager.ForceStopAbility();
         }
 
+        // No wave is completed or spawned after the death, so the game-over screen and the saved
+        // best wave show the wave the ship died in.
+        FindObjectOfType<WaveSpawner>().enabled = false;
+
         Destroy(gameObject);
 
         // Started on the pause menu, since this ship is gone before the coroutine ends.

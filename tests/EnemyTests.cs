@@ -29,7 +29,7 @@ public class EnemyTests : GameTest
 
     [Theory]
     [MemberData(nameof(Classes))]
-    public void EnemyAttacksThePlayerAndPaysItsDropWhenKilled(string className)
+    public void EnemyAttacksThePlayerAndCountsAsAKillWhenItDies(string className)
     {
         PlayerController player = LoadStage();
         float health = player.health;

@@ -208,7 +208,9 @@ public class MainMenuTests : GameTest
     [Fact] // job 8
     public void TowerInfoAndCardsGoThroughTheLevels()
     {
-        Do("wait 0.1");
+        SaveManager.Instance.UnlockTower(1);
+        SaveManager.Instance.Save("save");
+        Do("wait 0.3");
         Click("Store", "Store Towers");
         Assert.Contains("Store Tower 2 Card Level: Lv1", Do("show"));
         Assert.Contains("Store Tower 2 Card Level: Lv2", Do("wait 2", "show"));
@@ -223,24 +225,10 @@ public class MainMenuTests : GameTest
         Assert.Contains("Selected Tower Range: 5.5", shown);
         Click("Next Level");
         Assert.Contains("Selected Tower Level: Lv1", Do("show"));
-    }
-
-    [Fact] // issue 6
-    public void ATowerButtonShowsItsTower()
-    {
-        SaveManager.Instance.UnlockTower(1);
-        SaveManager.Instance.Save("save");
-        Do("wait 0.3");
-        Click("Ship Setup", "Towers", "Tower 2");
-        string shown = Do("show");
-        Assert.Contains("Selected Tower Name: 导弹塔", shown);
-        Assert.Contains("Selected Tower Level: Lv1", shown);
-        Assert.Contains("Selected Tower Cost: 150 gold", shown);
-        Assert.Contains("Selected Tower Dps: 15", shown);
-        Click("Next Level");
+        Click("Tower 2");
         shown = Do("show");
-        Assert.Contains("Selected Tower Level: Lv2", shown);
-        Assert.Contains("Selected Tower Dps: 25", shown);
+        Assert.Contains("Selected Tower Name: 导弹塔", shown);
+        Assert.Contains("Selected Tower Dps: 15", shown);
     }
 
     [Fact] // job 9

@@ -109,8 +109,12 @@ public class StageTests : GameTest
         Assert.Equal(1, Find<GameOverMenu>().enemiesKilled);
         Assert.True(player.gold > 0);
 
-        // Five waves behind: the sixth is running.
-        Find<WaveSpawner>().nextWave = 5;
+        // Five waves behind: the sixth is running, and it is the one the screen shows after the death.
+        WaveSpawner spawner = Find<WaveSpawner>();
+        spawner.nextWave = 5;
+        spawner.state = WaveSpawner.SpawnState.WAITING;
+        spawner.enabled = true;
+        Spawn("ShootingEnemy", player.transform.position + new Vector3(0f, 8f));
         player.TakeDamage(player.health);
         PlayerLoop.Step();
         Assert.True(player.dead);
@@ -278,9 +282,8 @@ public class StageTests : GameTest
     // ---- job 18 and issue 4: special ability ----
 
     [Fact]
-    public void AFullPowerBarStartsSlowMotionWhichPausingKeepsAndWhichEndsByItself()
+    public void AFullPowerBarStartsTheAbilitysTimeScaleWhichPausingKeepsAndWhichEndsByItself()
     {
-        State.equipedAbilityIndex = StageScene.SlowMotionAbility;
         PlayerController player = Enter("Stage 1");
         Find<WaveSpawner>().enabled = false;
         player.power = 79f;
@@ -292,7 +295,10 @@ public class StageTests : GameTest
         Assert.Equal("", Do("click Ability Button"));
         AbilityManager abilities = Find<AbilityManager>();
         Assert.True(abilities.abilityActive);
-        Assert.Equal(0.5f, Time.timeScale);
+        // The free ability every player starts with slows the whole field.
+        float scale = abilities.abilityTimeScales[State.equipedAbilityIndex];
+        Assert.True(scale < 1f);
+        Assert.Equal(scale, Time.timeScale);
 
         Assert.Equal("", Do("click Pause Button"));
         Assert.Equal(0f, Time.timeScale);
@@ -300,7 +306,7 @@ public class StageTests : GameTest
         PlayerLoop.Run(1f);
         Assert.Equal(power, player.power);
         Assert.Equal("", Do("click Resume Button"));
-        Assert.Equal(0.5f, Time.timeScale);
+        Assert.Equal(scale, Time.timeScale);
         Assert.True(abilities.timeAltered);
 
         PlayerLoop.Run(9f);
@@ -328,7 +334,7 @@ public class StageTests : GameTest
 
         foreach (string weapon in new[] { "Blaster", "Scatter", "Railgun", "Blaster" })
         {
-            foreach (PlayerProjectile old in Object.FindObjectsOfType<PlayerProjectile>()) Object.DestroyImmediate(old.gameObject);
+            foreach (PlayerProjectile old in Object.FindObjectsOfType<PlayerProjectile>()) Object.Destroy(old.gameObject);
             Stick("aim", new Vector3(0f, 1f));
             PlayerLoop.Step();
             Stick("aim", Vector3.zero);

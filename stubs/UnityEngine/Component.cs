@@ -62,10 +62,6 @@ namespace UnityEngine
             invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, -1f));
         }
 
-        public void CancelInvoke() { invocations.Clear(); }
-
-        public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.Method == methodName); }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, repeatRate));
