@@ -118,7 +118,7 @@ public static class MainMenuScene
         LevelSelector selector = BuildFader(mixer);
         BuildTopBar(menu);
         BuildMainMenu(menu);
-        BuildOptions(menu);
+        BuildOptions(menu, selector);
         BuildIntro(selector);
         BuildInfoPanel();
         BuildStageSelect(menu, selector);
@@ -339,11 +339,12 @@ public static class MainMenuScene
 
     // ---------------------------------------------------------------- options
 
-    static void BuildOptions(MainMenuControl menu)
+    static void BuildOptions(MainMenuControl menu, LevelSelector selector)
     {
         GameObject options = Group("Options Canvas", null, "Options Menu Load", "Options Menu Fade");
         menu.optionsMenu = options;
         Btn("Options Back", options, menu.BTMFOptions);
+        Btn("Tutorial", options, () => selector.Select("Tutorial Stage"));
 
         Button qualityButton = Btn("Quality", options);
         var quality = Kit.Add<QualityToggle>(qualityButton.gameObject);
@@ -492,7 +493,6 @@ public static class MainMenuScene
         manager.charlieButtons = new[] { tiles[2] };
         manager.deltaButtons = new[] { tiles[3] };
 
-        Btn("Tutorial", canvas, () => selector.Select("Tutorial Stage"));
         Btn("Stage Select Back", canvas, menu.BTMFromStageSelect);
     }
 

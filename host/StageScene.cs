@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.Tilemaps;
 using UnityEngine.UI;
@@ -708,6 +709,7 @@ public static class StageScene
             t.leftJoystickHint = HintMark("Left Joystick Hint");
             t.rightJoystickHint = HintMark("Right Joystick Hint");
             t.weaponSwitchHint = HintMark("Weapon Switch Hint");
+            Kit.Add<HintAnimationEvent>(t.weaponSwitchHint).shown = playerHud.TutorialHudUpdate;
             t.specialAbilityHint = HintMark("Special Ability Hint");
             t.levelAndXpHint = HintMark("Level And XP Hint");
             t.killStreakHint = HintMark("Kill Streak Hint");
@@ -734,5 +736,19 @@ public static class StageScene
     {
         go.SetActive(false);
         return go;
+    }
+}
+
+/// <summary>
+/// Stands for the animation event of a tutorial hint, which the stand-in Animator lacks: when
+/// TutorialManager shows the hint, its clip calls the HUD.
+/// </summary>
+public class HintAnimationEvent : MonoBehaviour
+{
+    public UnityAction shown;
+
+    void OnEnable()
+    {
+        shown();
     }
 }

@@ -428,6 +428,7 @@ public class StageTests : GameTest
         Assert.True(towers.isTutorial);
         TurretBox box = towers.turretBoxList.Single();
         var hints = new List<string>();
+        bool switchShown = false;
 
         for (float t = 0f; t < 240f && player != null; t += PlayerLoop.StepSeconds)
         {
@@ -437,6 +438,7 @@ public class StageTests : GameTest
             if (target != null) AimAt(player, target.transform.position);
             else Stick("aim", Vector3.zero);
 
+            if (tutorial.weaponSwitchHint.activeSelf && !switchShown) switchShown = Do("show").Contains("Weapon Switch Button");
             if (tutorial.specialAbilityHint.activeSelf && player.power >= 80f) Assert.Equal("", Do("click Ability Button"));
             bool toBox = tutorial.towerCrateHint.activeSelf && tutorial.turretCount == 0;
             Stick("move", toBox && (box.transform.position - player.transform.position).magnitude > 1.5f
@@ -447,6 +449,7 @@ public class StageTests : GameTest
 
         Assert.True(player == null, "the tutorial did not end; last hint: " + hints.Last());
         Assert.Equal(1, tutorial.turretCount);
+        Assert.True(switchShown, "no Weapon Switch Button at the weapon step");
         Assert.Contains("祝你好运.", hints);
         Assert.True(Shown(Find<GameOverMenu>().canvas));
         Assert.Equal(500, State.crystals);
@@ -459,7 +462,10 @@ public class StageTests : GameTest
     {
         State.crystals = 500;
         SaveManager.Instance.Save("save");
-        PlayerController player = Enter("Tutorial Stage");
+        // Replayed from the Options menu.
+        Assert.Equal("", Do("wait 0.1", "click Intro No", "wait 0.6", "click Options", "wait 0.6", "click Tutorial", "wait 1.5"));
+        Assert.Equal("Tutorial Stage", SceneManager.GetActiveScene().name);
+        PlayerController player = Find<PlayerController>();
         State.crystals += 3;
         Assert.Equal("no button or toggle Quit Button\n", Do("click Quit Button"));
         Assert.Equal("", Do("click Pause Button", "click Quit Tutorial Button"));
