@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -9,12 +11,6 @@ using UnityEngine;
 /// </summary>
 public static class EnemyPrefabs
 {
-    public const int PlayerLayer = 8, EnemyLayer = 14, WallLayer = 0;
-    /// <summary>Layers that every mask of the code (steering, line of sight, lasers, turrets) passes through.</summary>
-    public const int EnemyProjectileLayer = 21, EffectLayer = 15;
-    /// <summary>Skipped by the steering and line-of-sight rays (a ray starting inside its own shield).</summary>
-    public const int ShieldLayer = 16;
-
     public static readonly string[] Names =
     {
         "ShootingEnemy", "BurstEnemy", "ChargeEnemy", "FloatingEnemy", "LaserEnemy", "SeekshotEnemy", "TeleportEnemy",
@@ -59,51 +55,31 @@ public static class EnemyPrefabs
 
     // ---- shared pieces ----
 
-    /// <summary>An effect prefab: particles and FX. Laser effects are kept (autoDestroy off) until FX.Destroy.</summary>
-    static GameObject Fx(string name, float lifetime = 1f, bool autoDestroy = true)
-    {
-        string key = name + "/" + autoDestroy;
-        if (shared.TryGetValue(key, out GameObject fx)) return fx;
-        fx = Kit.Prefab(name);
-        fx.layer = EffectLayer;
-        var particles = fx.AddComponent<ParticleSystem>();
-        var effect = fx.AddComponent<FX>();
-        effect.lifetime = lifetime;
-        effect.autoDestroy = autoDestroy;
-        effect.particleSystemsToStop = new[] { particles };
-        return shared[key] = fx;
-    }
-
     static GameObject Decal()
     {
         if (shared.TryGetValue("decal", out GameObject decal)) return decal;
         decal = Kit.Prefab("Enemy Death Decal");
-        decal.layer = EffectLayer;
+        decal.layer = StageScene.EffectLayer;
         decal.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Enemy Death Decal");
         return shared["decal"] = decal;
     }
 
-    /// <summary>An EnemyProjectile prefab with its body and collider on the enemy projectile layer.</summary>
-    static GameObject Projectile(string name, float speed, float damage, float radius = 0.1f, float lifetime = 4f,
-        float bounces = 0f, bool limitVelocity = false, float maxVelocity = 10f)
+    /// <summary>An EnemyProjectile prefab, on the enemy projectile layer unless the scene's rays want another.</summary>
+    public static GameObject Projectile(string name, float speed, float damage, float radius = 0.1f, float lifetime = 4f,
+        float bounces = 0f, bool limitVelocity = false, float maxVelocity = 10f, int layer = StageScene.EnemyProjectileLayer)
     {
         if (shared.TryGetValue(name, out GameObject go)) return go;
-        go = Kit.Prefab(name);
-        go.layer = EnemyProjectileLayer;
-        var rb = go.AddComponent<Rigidbody2D>();
-        rb.gravityScale = 0f;
-        go.AddComponent<CircleCollider2D>().radius = radius;
-        go.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(name);
+        go = Kit.Shot(name, layer, radius);
         var p = go.AddComponent<EnemyProjectile>();
-        p.rb = rb;
+        p.rb = go.GetComponent<Rigidbody2D>();
         p.speed = speed;
         p.damage = damage;
         p.lifetime = lifetime;
         p.numberOfBounces = bounces;
         p.limitVelocity = limitVelocity;
         p.maxVelocity = maxVelocity;
-        p.hitEffect = Fx("Enemy Bullet Hit Effect", 0.5f);
-        p.bounceEffect = Fx("Enemy Bullet Bounce Effect", 0.5f);
+        p.hitEffect = Kit.Effect("Enemy Bullet Hit Effect", 0.5f);
+        p.bounceEffect = Kit.Effect("Enemy Bullet Bounce Effect", 0.5f);
         return shared[name] = go;
     }
 
@@ -169,7 +145,7 @@ public static class EnemyPrefabs
     {
         GameObject root = Kit.Prefab(name);
         root.tag = "Enemy";
-        root.layer = EnemyLayer;
+        root.layer = StageScene.EnemyLayer;
         var rb = root.AddComponent<Rigidbody2D>();
         rb.gravityScale = 0f;
         rb.drag = 0.5f;
@@ -184,10 +160,10 @@ public static class EnemyPrefabs
         control.damageAnimation = name + " Damaged";
         control.difficultyParticles = Particles(root, "Difficulty Particles");
         control.difficultyGlow = Sprite(root, "Difficulty Glow", 0f);
-        control.deathEffect = Fx("Enemy Death Effect", 1f);
-        control.deathForce = Fx("Enemy Death Force", 0.2f);
+        control.deathEffect = Kit.Effect("Enemy Death Effect", 1f);
+        control.deathForce = Kit.Effect("Enemy Death Force", 0.2f);
         control.useDeathForce = true;
-        control.pickupEplosionForce = Fx("Pickup Explosion Force", 0.2f);
+        control.pickupEplosionForce = Kit.Effect("Pickup Explosion Force", 0.2f);
         control.deathDecals = new[] { Decal() };
         control.deathDecalColor = new Color(0.9f, 0.2f, 0.3f, 1f);
 
@@ -200,21 +176,44 @@ public static class EnemyPrefabs
         return root;
     }
 
-    static GameObject BossRoot(string name, float health, float impactDamage, float bulletDamage, out EnemyControl control)
-    {
-        GameObject root = Root(name, 0.7f, health, impactDamage, bulletDamage, 60, 150, 10, 20f, out control);
-        control.isBossEnemy = true;
-        control.maxEnemiesWithBoss = 3;
-        control.percentChanceToSpawn = 15f;
-        root.GetComponent<Rigidbody2D>().mass = 2f;
-        return root;
-    }
-
+    /// <summary>
+    /// The enemy class on the root, with the references that the classes hold under the same names:
+    /// the body, the EnemyControl, the ray origin and the shoot sound.
+    /// </summary>
     static T Enemy<T>(GameObject root, EnemyControl control) where T : MonoBehaviour
     {
         T enemy = root.AddComponent<T>();
         control.enemyComponent = enemy;
+        Wire(enemy, "rb", () => root.GetComponent<Rigidbody2D>());
+        Wire(enemy, "enemyControl", () => control);
+        Wire(enemy, "rayPos", () => Kit.Obj("Ray Pos", root).transform);
+        Wire(enemy, "shootSound", () => Kit.Audio("Shoot Sound", root));
         return enemy;
+    }
+
+    /// <summary>
+    /// A boss: the shared root, heavier and limiting the enemies about it, and its class with the
+    /// regular form that a second boss becomes, its state-switch effect and 12 s states.
+    /// </summary>
+    static T Boss<T>(string name, string regular, float health, float impactDamage, float bulletDamage) where T : MonoBehaviour
+    {
+        GameObject root = Root(name, 0.7f, health, impactDamage, bulletDamage, 60, 150, 10, 20f, out EnemyControl control);
+        control.isBossEnemy = true;
+        control.maxEnemiesWithBoss = 3;
+        control.percentChanceToSpawn = 15f;
+        root.GetComponent<Rigidbody2D>().mass = 2f;
+        T boss = Enemy<T>(root, control);
+        Wire(boss, "enemyToReplace", () => Get(regular));
+        Wire(boss, "stateSwitchEffect", () => Particles(root, "State Switch Effect"));
+        Wire(boss, "stateDuration", () => 12f);
+        return boss;
+    }
+
+    /// <summary>Sets the class's field of that name, where it has one, as the prefab's inspector holds it.</summary>
+    static void Wire(object target, string field, Func<object> value)
+    {
+        FieldInfo f = target.GetType().GetField(field);
+        if (f != null) f.SetValue(target, value());
     }
 
     /// <summary>
@@ -227,7 +226,7 @@ public static class EnemyPrefabs
         var animator = holder.AddComponent<Animator>();
         GameObject shield = Kit.Obj("Shield", holder);
         shield.tag = "Enemy Shield";
-        shield.layer = ShieldLayer;
+        shield.layer = StageScene.ShieldLayer;
         var collider = shield.AddComponent<CircleCollider2D>();
         collider.radius = radius;
         collider.isTrigger = true;
@@ -247,13 +246,9 @@ public static class EnemyPrefabs
     {
         GameObject root = Root("Shooting Enemy", 0.35f, 60f, 10f, 10f, 5, 10, 0, 4f, out EnemyControl ec);
         var e = Enemy<ShootingEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.projectile = Bullet();
         e.firePoints = Points(root, "Fire Point", 0.6f, 0f);
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.shootEffect = Fx("Enemy Shoot Effect", 0.3f);
+        e.shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f);
         e.trails = new[] { Trail(root, "Trail") };
         e.moveForce = 0.15f;
         e.maxVelocity = 3f;
@@ -268,15 +263,11 @@ public static class EnemyPrefabs
     {
         GameObject root = Root("Burst Enemy", 0.4f, 80f, 10f, 10f, 6, 12, 0, 5f, out EnemyControl ec);
         var e = Enemy<BurstEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.graphics = Graphics(root, "Burst Enemy").transform;
         e.projectile = Projectile("Burst Bullet", 5f, 20f);
         e.firstFirePoints = Ring(root, "First Fire Point", 0.7f, 4, 0f);
         e.secondFirePoints = Ring(root, "Second Fire Point", 0.7f, 4, 45f);
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.burstEffect = Fx("Burst Effect", 0.3f);
+        e.burstEffect = Kit.Effect("Burst Effect", 0.3f);
         e.trails = new[] { Trail(root, "Trail") };
         e.burstFire = false;
         e.moveForce = 8f;
@@ -291,15 +282,11 @@ public static class EnemyPrefabs
     {
         GameObject root = Root("Charge Enemy", 0.4f, 70f, 15f, 10f, 5, 10, 0, 4f, out EnemyControl ec);
         var e = Enemy<ChargeEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.ghostEnemy = false;
         e.shooting = false;
         e.firePoints = Points(root, "Fire Point", 0.65f, 0f);
         e.projectile = Bullet();
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.shootEffect = Fx("Enemy Shoot Effect", 0.3f);
+        e.shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f);
         e.boosters = new[] { Particles(root, "Booster Left"), Particles(root, "Booster Right") };
         e.chargeSound = Kit.Audio("Charge Sound", root);
         e.trails = new[] { Trail(root, "Trail") };
@@ -319,9 +306,6 @@ public static class EnemyPrefabs
     {
         GameObject root = Root("Floating Enemy", 0.35f, 50f, 15f, 0f, 4, 8, 0, 3f, out EnemyControl ec);
         var e = Enemy<FloatingEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.graphics = Graphics(root, "Floating Enemy");
         e.trails = new[] { Trail(root, "Trail") };
         e.blade = false;
@@ -340,15 +324,11 @@ public static class EnemyPrefabs
         GameObject root = Root("Laser Enemy", 0.4f, 90f, 10f, 0.1f, 8, 15, 1, 6f, out EnemyControl ec);
         ec.isLaser = true;
         var e = Enemy<LaserEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.graphics = Graphics(root, "Laser Enemy");
         e.firePoints = new[] { Kit.Obj("Fire Point 0", root, -0.22f, 0.55f).transform, Kit.Obj("Fire Point 1", root, 0.22f, 0.55f).transform };
-        e.shootSound = Kit.Audio("Shoot Sound", root);
         e.laserSound = Kit.Audio("Laser Sound", root);
-        e.shootEffect = Fx("Laser Shoot Effect", 0.5f, false);
-        e.hitEffect = Fx("Laser Hit Effect", 0.5f, false);
+        e.shootEffect = Kit.Effect("Laser Shoot Effect", 0.5f, false);
+        e.hitEffect = Kit.Effect("Laser Hit Effect", 0.5f, false);
         e.lineRenderer1 = LineRenderer(root, "Laser 1");
         e.lineRenderer2 = LineRenderer(root, "Laser 2");
         e.chargeGlow1 = Sprite(root, "Charge Glow 1", 0f);
@@ -378,13 +358,9 @@ public static class EnemyPrefabs
     {
         GameObject root = Root("Seekshot Enemy", 0.35f, 70f, 10f, 8f, 6, 12, 0, 5f, out EnemyControl ec);
         var e = Enemy<SeekshotEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.projectile = SeekShot();
         e.firePoints = new[] { Kit.Obj("Fire Point 0", root, -0.2f, 0.6f).transform, Kit.Obj("Fire Point 1", root, 0.2f, 0.6f).transform };
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.shootEffect = Fx("Seekshot Shoot Effect", 0.3f);
+        e.shootEffect = Kit.Effect("Seekshot Shoot Effect", 0.3f);
         e.trails = new[] { Trail(root, "Trail") };
         e.burstFire = true;
         e.numberOfRounds = 2;
@@ -404,9 +380,6 @@ public static class EnemyPrefabs
     {
         GameObject root = Root("Teleport Enemy", 0.35f, 70f, 10f, 10f, 8, 15, 1, 6f, out EnemyControl ec);
         var e = Enemy<TeleportEnemy>(root, ec);
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.graphics = Graphics(root, "Teleport Enemy");
         e.chaseEnemy = false;
         e.shootNormally = true;
@@ -417,14 +390,13 @@ public static class EnemyPrefabs
         e.teleportProjectile = Projectile("Teleport Shot", 9f, 12f, 0.1f, 4f, 1f);
         e.firePoints = Points(root, "Fire Point", 0.6f, 0f);
         e.fireRate = 0.5f;
-        e.shootSound = Kit.Audio("Shoot Sound", root);
         e.teleportSound = Kit.Audio("Teleport Sound", root);
-        e.shootEffect = Fx("Enemy Shoot Effect", 0.3f);
+        e.shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f);
         TrailRenderer trail = Trail(root, "Trail");
         e.trailRenderers = new[] { trail };
         e.trails = new[] { trail };
-        e.teleportIn = Fx("Teleport In Effect", 0.6f).GetComponent<ParticleSystem>();
-        e.teleportOut = Fx("Teleport Out Effect", 0.6f).GetComponent<ParticleSystem>();
+        e.teleportIn = Kit.Effect("Teleport In Effect", 0.6f).GetComponent<ParticleSystem>();
+        e.teleportOut = Kit.Effect("Teleport Out Effect", 0.6f).GetComponent<ParticleSystem>();
         e.moveForce = 0.12f;
         e.maxVelocity = 2.5f;
         e.fireDistance = 6f;
@@ -439,17 +411,10 @@ public static class EnemyPrefabs
 
     static GameObject ShootingBoss()
     {
-        GameObject root = BossRoot("Shooting Enemy BOSS", 900f, 20f, 20f, out EnemyControl ec);
-        var e = Enemy<ShootingEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("ShootingEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.shootEffect = Fx("Enemy Shoot Effect", 0.3f);
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
+        var e = Boss<ShootingEnemyBOSS>("Shooting Enemy BOSS", "ShootingEnemy", 900f, 20f, 20f);
+        GameObject root = e.gameObject;
+        e.shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f);
         e.spriteRenderers = new[] { root.GetComponent<SpriteRenderer>() };
-        e.stateDuration = 12f;
         e.bossStates = new[]
         {
             new ShootingBossState { newSprite = Kit.Sprite("Shooting Boss Default"), projectile = BossBullet(),
@@ -467,20 +432,13 @@ public static class EnemyPrefabs
 
     static GameObject BurstBoss()
     {
-        GameObject root = BossRoot("Burst Enemy BOSS", 1000f, 20f, 20f, out EnemyControl ec);
-        var e = Enemy<BurstEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("BurstEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
+        var e = Boss<BurstEnemyBOSS>("Burst Enemy BOSS", "BurstEnemy", 1000f, 20f, 20f);
+        GameObject root = e.gameObject;
         GameObject graphics = Graphics(root, "Burst Enemy BOSS");
         e.graphics = graphics.transform;
         e.spriteRenderers = graphics.GetComponentsInChildren<SpriteRenderer>();
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.burstEffect = Fx("Burst Effect", 0.3f);
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
+        e.burstEffect = Kit.Effect("Burst Effect", 0.3f);
         e.shieldAnimator = Shield(root, 1.05f);
-        e.stateDuration = 12f;
         GameObject bullet = Projectile("Burst Boss Bullet", 5f, 20f, 0.12f);
         e.bossStates = new[]
         {
@@ -500,21 +458,14 @@ public static class EnemyPrefabs
 
     static GameObject ChargeBoss()
     {
-        GameObject root = BossRoot("Charge Enemy BOSS", 900f, 30f, 15f, out EnemyControl ec);
-        var e = Enemy<ChargeEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("ChargeEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.shootEffect = Fx("Enemy Shoot Effect", 0.3f);
+        var e = Boss<ChargeEnemyBOSS>("Charge Enemy BOSS", "ChargeEnemy", 900f, 30f, 15f);
+        GameObject root = e.gameObject;
+        e.shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f);
         e.boosters = new[] { Particles(root, "Booster Left"), Particles(root, "Booster Right") };
         e.chargeSound = Kit.Audio("Charge Sound", root);
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
         e.spriteRenderers = new[] { root.GetComponent<SpriteRenderer>() };
         e.moveForce = 10f;
         e.maxVelocity = 3f;
-        e.stateDuration = 12f;
         e.bossStates = new[]
         {
             new ChargeBossState { newSprite = Kit.Sprite("Charge Boss Default"), moveForce = 10f, maxVelocity = 3f,
@@ -535,24 +486,20 @@ public static class EnemyPrefabs
 
     static GameObject FloatingBoss()
     {
-        GameObject root = BossRoot("Floating Enemy BOSS", 800f, 25f, 15f, out EnemyControl ec);
+        var e = Boss<FloatingEnemyBOSS>("Floating Enemy BOSS", "FloatingEnemy", 800f, 25f, 15f);
+        GameObject root = e.gameObject;
+        EnemyControl ec = root.GetComponent<EnemyControl>();
         // Bursts into shots when it dies.
         ec.explosive = true;
         ec.projectile = BossBullet();
         ec.firePoints = Ring(root, "Death Fire Point", 1.1f, 8, 0f);
-        var e = Enemy<FloatingEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("FloatingEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         GameObject graphics = Graphics(root, "Floating Enemy BOSS");
         e.graphics = graphics;
         e.spriteRenderers = graphics.GetComponentsInChildren<SpriteRenderer>();
         GameObject blades = Kit.Obj("Blades", graphics);
         Sprite(blades, "Floating Boss Blades");
         e.graphicRotator = blades.AddComponent<Rotator>();
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
         e.shieldAnimator = Shield(root, 1.05f);
-        e.stateDuration = 12f;
         e.bossStates = new[]
         {
             new FloatingBossState { newSprite = Kit.Sprite("Floating Boss Default"), shielded = true, moveForce = 20f,
@@ -565,20 +512,14 @@ public static class EnemyPrefabs
 
     static GameObject LaserBoss()
     {
-        GameObject root = BossRoot("Laser Enemy BOSS", 1000f, 20f, 0.15f, out EnemyControl ec);
+        var e = Boss<LaserEnemyBOSS>("Laser Enemy BOSS", "LaserEnemy", 1000f, 20f, 0.15f);
+        GameObject root = e.gameObject;
+        EnemyControl ec = root.GetComponent<EnemyControl>();
         ec.isLaser = true;
-        var e = Enemy<LaserEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("LaserEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
         e.graphics = Graphics(root, "Laser Enemy BOSS");
-        e.shootSound = Kit.Audio("Shoot Sound", root);
         e.laserSound = Kit.Audio("Laser Sound", root);
-        e.shootEffect = Fx("Laser Shoot Effect", 0.5f, false);
-        e.hitEffect = Fx("Laser Hit Effect", 0.5f, false);
-        e.stateDuration = 12f;
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
+        e.shootEffect = Kit.Effect("Laser Shoot Effect", 0.5f, false);
+        e.hitEffect = Kit.Effect("Laser Hit Effect", 0.5f, false);
         // One mode object a state (modeObjects uses bossStates' indices), holding that state's guns.
         string[] modes = { "Default", "Split Fire", "Spinning" };
         float[][] angles = { new[] { 0f }, new[] { -20f, 20f }, new[] { 0f, 180f } };
@@ -613,28 +554,21 @@ public static class EnemyPrefabs
 
     static GameObject SeekshotBoss()
     {
-        GameObject root = BossRoot("Seekshot Enemy BOSS", 900f, 20f, 15f, out EnemyControl ec);
-        var e = Enemy<SeekshotEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("SeekshotEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
-        e.shootSound = Kit.Audio("Shoot Sound", root);
-        e.shootEffect = Fx("Seekshot Shoot Effect", 0.3f);
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
+        var e = Boss<SeekshotEnemyBOSS>("Seekshot Enemy BOSS", "SeekshotEnemy", 900f, 20f, 15f);
+        GameObject root = e.gameObject;
+        e.shootEffect = Kit.Effect("Seekshot Shoot Effect", 0.3f);
         e.spriteRenderers = new[] { root.GetComponent<SpriteRenderer>() };
-        e.stateDuration = 12f;
         e.bossStates = new[]
         {
             new SeekshotBossState { newSprite = Kit.Sprite("Seekshot Boss Default"), projectile = Projectile("Boss Seek Shot", 5f, 16f, 0.12f, 5f, 1f, true, 6f),
-                shootEffect = Fx("Seekshot Shoot Effect", 0.3f), firePoints = Points(root, "Default Fire Point", 1.1f, -20f, 0f, 20f),
+                shootEffect = Kit.Effect("Seekshot Shoot Effect", 0.3f), firePoints = Points(root, "Default Fire Point", 1.1f, -20f, 0f, 20f),
                 moveForce = 10f, maxVelocity = 2.5f, fireDistance = 7f, patrolDistance = 5f, fireRate = 0.8f, lookSpeed = 5f },
             new SeekshotBossState { newSprite = Kit.Sprite("Seekshot Boss Burst"), burstFire = true, numberOfRounds = 3, burstRate = 6f,
-                projectile = Projectile("Boss Seek Shot", 5f, 16f, 0.12f, 5f, 1f, true, 6f), shootEffect = Fx("Seekshot Burst Effect", 0.3f),
+                projectile = Projectile("Boss Seek Shot", 5f, 16f, 0.12f, 5f, 1f, true, 6f), shootEffect = Kit.Effect("Seekshot Burst Effect", 0.3f),
                 firePoints = new[] { Kit.Obj("Burst Fire Point 0", root, -0.25f, 1.1f).transform, Kit.Obj("Burst Fire Point 1", root, 0.25f, 1.1f).transform }, moveForce = 10f, maxVelocity = 2.5f,
                 fireDistance = 7f, patrolDistance = 5f, fireRate = 0.35f, lookSpeed = 5f },
             new SeekshotBossState { newSprite = Kit.Sprite("Seekshot Boss Big Shot"), projectile = Projectile("Big Seek Shot", 4f, 50f, 0.3f, 6f),
-                shootEffect = Fx("Big Shot Effect", 0.5f), firePoints = Points(root, "Big Shot Fire Point", 1.2f, 0f),
+                shootEffect = Kit.Effect("Big Shot Effect", 0.5f), firePoints = Points(root, "Big Shot Fire Point", 1.2f, 0f),
                 moveForce = 8f, maxVelocity = 2f, fireDistance = 8f, patrolDistance = 5.5f, fireRate = 0.5f, lookSpeed = 4f },
         };
         return root;
@@ -642,23 +576,16 @@ public static class EnemyPrefabs
 
     static GameObject TeleportBoss()
     {
-        GameObject root = BossRoot("Teleport Enemy BOSS", 900f, 25f, 15f, out EnemyControl ec);
-        var e = Enemy<TeleportEnemyBOSS>(root, ec);
-        e.enemyToReplace = Get("TeleportEnemy");
-        e.rb = root.GetComponent<Rigidbody2D>();
-        e.enemyControl = ec;
-        e.rayPos = Kit.Obj("Ray Pos", root).transform;
+        var e = Boss<TeleportEnemyBOSS>("Teleport Enemy BOSS", "TeleportEnemy", 900f, 25f, 15f);
+        GameObject root = e.gameObject;
         GameObject graphics = Graphics(root, "Teleport Enemy BOSS");
         e.graphics = graphics;
         e.spriteRenderers = graphics.GetComponentsInChildren<SpriteRenderer>();
-        e.shootSound = Kit.Audio("Shoot Sound", root);
         e.teleportSound = Kit.Audio("Teleport Sound", root);
-        e.shootEffect = Fx("Enemy Shoot Effect", 0.3f);
-        e.teleportIn = Fx("Teleport In Effect", 0.6f).GetComponent<ParticleSystem>();
-        e.teleportOut = Fx("Teleport Out Effect", 0.6f).GetComponent<ParticleSystem>();
-        e.stateSwitchEffect = Particles(root, "State Switch Effect");
+        e.shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f);
+        e.teleportIn = Kit.Effect("Teleport In Effect", 0.6f).GetComponent<ParticleSystem>();
+        e.teleportOut = Kit.Effect("Teleport Out Effect", 0.6f).GetComponent<ParticleSystem>();
         e.shieldAnimator = Shield(root, 1.05f);
-        e.stateDuration = 12f;
         e.ogTrailTime = 0.4f;
         // One trail object a state; UpdateState shows only the current state's.
         e.trailRenderers = new[] { Trail(root, "Default Trail"), Trail(root, "Charge Trail"), Trail(root, "Normal Shot Trail") };
@@ -668,17 +595,17 @@ public static class EnemyPrefabs
         e.bossStates = new[]
         {
             new TeleportBossState { newSprite = Kit.Sprite("Teleport Boss Default"), shielded = true, shootOnTeleport = true,
-                regularProjectile = shot, teleportProjectile = teleportShot, shootEffect = Fx("Enemy Shoot Effect", 0.3f),
+                regularProjectile = shot, teleportProjectile = teleportShot, shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f),
                 firePoints = Points(root, "Default Fire Point", 1.1f, -15f, 0f, 15f), trailRenderers = new[] { e.trailRenderers[0].gameObject },
                 chargeDistance = 5f, fireRate = 0.5f, moveForce = 10f, maxVelocity = 2.5f, fireDistance = 7f, patrolDistance = 4.5f,
                 teleportRate = 0.4f, lookSpeed = 6f },
             new TeleportBossState { newSprite = Kit.Sprite("Teleport Boss Charge"), chaseEnemy = true, shootOnTeleport = true,
-                regularProjectile = shot, teleportProjectile = teleportShot, shootEffect = Fx("Enemy Shoot Effect", 0.3f),
+                regularProjectile = shot, teleportProjectile = teleportShot, shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f),
                 firePoints = Points(root, "Charge Fire Point", 1.1f, 0f), trailRenderers = new[] { e.trailRenderers[1].gameObject },
                 chargeDistance = 3f, fireRate = 0.5f, moveForce = 30f, maxVelocity = 6f, fireDistance = 7f, patrolDistance = 4.5f,
                 teleportRate = 0.8f, lookSpeed = 6f },
             new TeleportBossState { newSprite = Kit.Sprite("Teleport Boss Normal Shot"), shootNormally = true, shootOnTeleport = false,
-                regularProjectile = shot, teleportProjectile = teleportShot, shootEffect = Fx("Enemy Shoot Effect", 0.3f),
+                regularProjectile = shot, teleportProjectile = teleportShot, shootEffect = Kit.Effect("Enemy Shoot Effect", 0.3f),
                 firePoints = Points(root, "Normal Fire Point", 1.1f, -10f, 10f), trailRenderers = new[] { e.trailRenderers[2].gameObject },
                 chargeDistance = 5f, fireRate = 1f, moveForce = 10f, maxVelocity = 2.5f, fireDistance = 7f, patrolDistance = 4.5f,
                 teleportRate = 0.3f, lookSpeed = 6f },

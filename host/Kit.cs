@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -92,6 +93,36 @@ public static class Kit
         fader.loadingInstanceNumber = Text("Loading Instance Number", fader.loadingGraphics);
         fader.loadingGraphics.SetActive(false);
         return fader;
+    }
+
+    static readonly Dictionary<string, GameObject> effects = new Dictionary<string, GameObject>();
+
+    /// <summary>
+    /// An effect prefab, made once per name: particles that FX destroys after their lifetime, or, with
+    /// autoDestroy off (the lasers' effects), keeps until FX.Destroy.
+    /// </summary>
+    public static GameObject Effect(string name, float lifetime = 1f, bool autoDestroy = true)
+    {
+        if (effects.TryGetValue(name, out GameObject fx)) return fx;
+        fx = Prefab(name);
+        fx.layer = StageScene.EffectLayer;
+        var particles = fx.AddComponent<ParticleSystem>();
+        var effect = fx.AddComponent<FX>();
+        effect.lifetime = lifetime;
+        effect.autoDestroy = autoDestroy;
+        effect.particleSystemsToStop = new[] { particles };
+        return effects[name] = fx;
+    }
+
+    /// <summary>A projectile prefab's body: its sprite, a Rigidbody2D without gravity and a round collider.</summary>
+    public static GameObject Shot(string name, int layer, float radius)
+    {
+        GameObject shot = Prefab(name);
+        shot.layer = layer;
+        shot.AddComponent<SpriteRenderer>().sprite = Sprite(name);
+        shot.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        shot.AddComponent<CircleCollider2D>().radius = radius;
+        return shot;
     }
 
     public static AudioSource Audio(string name, GameObject parent)

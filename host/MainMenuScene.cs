@@ -19,7 +19,7 @@ public static class MainMenuScene
 {
     // ---- The game's data, as the inspector holds it. Index i is item i of SaveManager's bit flags. ----
     static readonly string[] WeaponNames = { "爆能枪", "散射枪", "连发枪", "磁轨炮" };
-    static readonly int[] WeaponDps = { 40, 55, 70, 90 };
+    static readonly int[] WeaponDps = StageScene.WeaponDps();
     static readonly int[] WeaponCosts = { 0, 150, 300, 500 };
     static readonly string[] WeaponInfo =
     {
@@ -41,20 +41,13 @@ public static class MainMenuScene
         "一段时间内，整个战场的速度降到一半.", "一段时间内，整个战场的速度降到 40%.", "一段时间内，整个战场的速度降到 30%.",
         "一段时间内，整个战场的速度降到 20%.", "持续期间，每次击杀都能回血."
     };
-    static readonly string[] TowerNames = { "机枪塔", "导弹塔", "激光塔" };
     static readonly int[] TowerCosts = { 0, 100, 250 };
     static readonly string[] TowerInfo =
     {
         "射速快，放在哪里都好用.", "慢速火箭弹，专炸成群的敌人.", "激光熔化一切靠近的敌人."
     };
-    // Per tower, four levels each.
-    static readonly int[][] TowerLevelCosts = { new[] { 100, 150, 250, 400 }, new[] { 150, 225, 350, 500 }, new[] { 200, 300, 450, 650 } };
-    static readonly int[][] TowerLevelDps = { new[] { 10, 18, 30, 45 }, new[] { 15, 25, 40, 60 }, new[] { 20, 35, 55, 80 } };
-    static readonly int[][] TowerLevelFireRates = { new[] { 2, 3, 4, 5 }, new[] { 1, 1, 2, 2 }, new[] { 5, 6, 8, 10 } };
-    static readonly float[][] TowerLevelRanges = { new[] { 4f, 4.5f, 5f, 5.5f }, new[] { 5f, 5.5f, 6f, 6.5f }, new[] { 3.5f, 4f, 4.5f, 5f } };
     static readonly string[] ControlModeNames = { "经典", "左右互换" };
     static readonly int[] StageLevelRequired = { 0, 0, 0, 5 };
-    static readonly int[][] StageMedalWaves = { new[] { 5, 10, 15, 20 }, new[] { 5, 10, 15, 20 }, new[] { 6, 12, 18, 24 }, new[] { 8, 16, 24, 32 } };
     static readonly float[] TrackSeconds = { 3f, 4f, 5f };
 
     // Skill trees: index, cost, starter, parents (by index), description.
@@ -148,7 +141,7 @@ public static class MainMenuScene
         save.skillSellSound = Kit.Audio("Skill Sell Sound", go);
         save.weaponsDps = WeaponDps.ToArray();
         save.abilityNames = AbilityNames.ToArray();
-        save.towerNames = TowerNames.ToArray();
+        save.towerNames = TowerPrefabs.DisplayNames.ToArray();
         save.towers = TowerPrefabs.Build();
         save.trailLengths = TrailLengths.ToArray();
     }
@@ -214,7 +207,8 @@ public static class MainMenuScene
         mm1.rb = shooter.GetComponent<Rigidbody2D>();
         mm1.enemyControl = shooter.GetComponent<EnemyControl>();
         mm1.rayPos = shooter.transform.Find("Ray Pos");
-        mm1.projectile = EnemyProjectilePrefab();
+        // On the layer that the menu enemies' rays look through.
+        mm1.projectile = EnemyPrefabs.Projectile("Enemy Projectile", 8f, 20f, lifetime: 3f, layer: StageScene.EnemyLayer);
         mm1.firePoints = new[] { Kit.Obj("Fire Point L", shooter, -0.25f, 0.7f).transform, Kit.Obj("Fire Point R", shooter, 0.25f, 0.7f).transform };
         mm1.shootSound = Kit.Audio("Shoot Sound", shooter);
 
@@ -245,32 +239,6 @@ public static class MainMenuScene
         control.bulletDamage = 10f;
         Kit.Obj("Ray Pos", go, 0f, 0.6f);
         return go;
-    }
-
-    static GameObject EnemyProjectilePrefab()
-    {
-        GameObject prefab = Kit.Prefab("Enemy Projectile");
-        prefab.layer = 14; // the layer the menu enemies' rays look through
-        Kit.Add<SpriteRenderer>(prefab).sprite = Kit.Sprite("Enemy Projectile");
-        var body = Kit.Add<Rigidbody2D>(prefab);
-        body.gravityScale = 0f;
-        Kit.Add<CircleCollider2D>(prefab).radius = 0.1f;
-        var projectile = Kit.Add<EnemyProjectile>(prefab);
-        projectile.rb = body;
-        projectile.speed = 8f;
-        projectile.lifetime = 3f;
-        projectile.hitEffect = EffectPrefab("Enemy Hit Effect");
-        projectile.bounceEffect = EffectPrefab("Enemy Bounce Effect");
-        return prefab;
-    }
-
-    static GameObject EffectPrefab(string name)
-    {
-        GameObject prefab = Kit.Prefab(name);
-        Kit.Add<ParticleSystem>(prefab);
-        var fx = Kit.Add<FX>(prefab);
-        fx.lifetime = 0.5f;
-        return prefab;
     }
 
     // ---------------------------------------------------------------- top bar, main menu, settings
@@ -483,7 +451,7 @@ public static class MainMenuScene
             button.highScoreInforText = Kit.Text(stage + " Best Label", tile, "最高波数").gameObject;
             button.highScore = Kit.Text(stage + " Best", tile);
             button.levelRequiredText = Kit.Text(stage + " Lock", tile);
-            button.medalRequirements = StageMedalWaves[s - 1].ToArray();
+            button.medalRequirements = StageScene.MedalWaves[s - 1].ToArray();
             button.medals = Enumerable.Range(1, 4).Select(m => Check(stage + " Medal " + m, tile)).ToArray();
             tiles[s - 1] = tile;
         }
@@ -540,14 +508,14 @@ public static class MainMenuScene
         store.trailButtons = Items("Trail", trails, TrailNames, TrailCosts, store.OnTrailSelect);
         store.shipButtons = Items("Ship", ships, ShipNames, ShipCosts, store.OnShipSelect);
         store.abilityButtons = Items("Ability", abilities, AbilityNames, AbilityCosts, store.OnAbilitySelect);
-        store.towerButtons = Items("Tower", towers, TowerNames, TowerCosts, store.OnTowerSelect);
+        store.towerButtons = Items("Tower", towers, TowerPrefabs.DisplayNames, TowerCosts, store.OnTowerSelect);
         for (int i = 0; i < WeaponNames.Length; i++)
             InfoBtn("Store Weapon " + (i + 1) + " Info", weapons, "武器", WeaponNames[i], WeaponInfo[i] + " " + WeaponDps[i] + " dps.");
         for (int i = 0; i < AbilityNames.Length; i++)
             InfoBtn("Store Ability " + (i + 1) + " Info", abilities, "能力", AbilityNames[i], AbilityInfo[i]);
-        for (int i = 0; i < TowerNames.Length; i++)
+        for (int i = 0; i < TowerPrefabs.DisplayNames.Length; i++)
         {
-            InfoBtn("Store Tower " + (i + 1) + " Info", towers, "炮塔", TowerNames[i], TowerInfo[i]);
+            InfoBtn("Store Tower " + (i + 1) + " Info", towers, "炮塔", TowerPrefabs.DisplayNames[i], TowerInfo[i]);
             TowerCard(i, store.towerButtons[i].button.gameObject);
         }
 
@@ -594,9 +562,9 @@ public static class MainMenuScene
         card.levels = Enumerable.Range(0, 4).Select(l => new TowerButtonController.TowerButtonLevel
         {
             towerImage = TowerSprites[tower][l],
-            towerDps = TowerLevelDps[tower][l],
+            towerDps = TowerPrefabs.Dps[tower][l],
             towerLevel = l + 1,
-            towerRange = TowerLevelRanges[tower][l],
+            towerRange = TowerPrefabs.Ranges[tower][l],
         }).ToArray();
     }
 
@@ -613,12 +581,12 @@ public static class MainMenuScene
     {
         return new SelectedTower
         {
-            towerName = TowerNames[tower],
+            towerName = TowerPrefabs.DisplayNames[tower],
             levelImages = TowerSprites[tower].ToArray(),
-            levelCosts = TowerLevelCosts[tower].ToArray(),
-            levelDps = TowerLevelDps[tower].ToArray(),
-            levelFireRates = TowerLevelFireRates[tower].ToArray(),
-            levelRange = TowerLevelRanges[tower].ToArray(),
+            levelCosts = TowerPrefabs.Costs[tower].ToArray(),
+            levelDps = TowerPrefabs.Dps[tower].ToArray(),
+            levelFireRates = TowerPrefabs.FireRates[tower].ToArray(),
+            levelRange = TowerPrefabs.Ranges[tower].ToArray(),
         };
     }
 
@@ -808,12 +776,12 @@ public static class MainMenuScene
         Btn("Next Level", infoGo, info.NextLevel);
 
         var manager = Kit.Add<TowerButtonManager>(menu);
-        manager.towerButtons = new GameObject[TowerNames.Length];
-        for (int i = 0; i < TowerNames.Length; i++)
+        manager.towerButtons = new GameObject[TowerPrefabs.DisplayNames.Length];
+        for (int i = 0; i < TowerPrefabs.DisplayNames.Length; i++)
         {
             int index = i;
             Button b = Btn("Tower " + (i + 1), menu);
-            Kit.Text("Tower " + (i + 1) + " Name", b.gameObject, TowerNames[i]);
+            Kit.Text("Tower " + (i + 1) + " Name", b.gameObject, TowerPrefabs.DisplayNames[i]);
             var panelButton = Kit.Add<TowerPanelButton>(b.gameObject);
             panelButton.towerInfo = TowerData(i);
             b.onClick.AddListener(() => setup.ChooseTower(index));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -18,9 +19,11 @@ using UnityEngine.UI;
 public static class StageScene
 {
     // Layers, as the masks of the code expect them (walls, blocks and barrels stay on 0). The
-    // projectile layers are left out by the line-of-sight masks of the enemies and the turrets.
+    // projectile and effect layers are passed through by every mask of the code (steering, line of
+    // sight, lasers, turrets); the shield layer is skipped by the steering and line-of-sight rays
+    // (a ray starting inside its own shield).
     public const int PlayerLayer = 8, PlayerProjectileLayer = 10, TurretProjectileLayer = 12, EnemyLayer = 14,
-        EffectLayer = 15, TurretLayer = 18, SpawnPointLayer = 23;
+        EffectLayer = 15, ShieldLayer = 16, TurretLayer = 18, EnemyProjectileLayer = 21, SpawnPointLayer = 23;
 
     /// <summary>The enemy pools of each stage by level: level n adds its list to the levels below.</summary>
     static readonly string[][][] EnemyLevels =
@@ -54,6 +57,11 @@ public static class StageScene
     /// </summary>
     public static readonly string[] WeaponNames = { "Blaster", "Scatter", "Repeater", "Railgun" };
     static readonly float[] WeaponDamage = { 20f, 11f, 10f, 90f };
+    /// <summary>Each weapon's dps, as the Main Menu shows it; the Scatter fires from three points.</summary>
+    public static int[] WeaponDps()
+    {
+        return Enumerable.Range(0, WeaponNames.Length).Select(i => Mathf.RoundToInt(WeaponDamage[i] * WeaponFireRates[i] * (i == Explosive ? 3 : 1))).ToArray();
+    }
     static readonly float[] WeaponFireRates = { 2f, 5f / 3f, 7f, 1f };
     static readonly float[] WeaponSpeeds = { 10f, 9f, 12f, 14f };
     static readonly float[] WeaponLifetimes = { 1.5f, 1.2f, 0.5f, 1.5f };
@@ -63,7 +71,7 @@ public static class StageScene
     static readonly float[] AbilityTimeScales = { 0.9f, 0.75f, 0.5f, 0.4f, 0.3f, 0.2f, 1f };
 
     /// <summary>The Main Menu's stage buttons show these medal requirements; the tutorial's are its own.</summary>
-    static readonly int[][] MedalWaves =
+    public static readonly int[][] MedalWaves =
     {
         new[] { 5, 10, 15, 20 }, new[] { 5, 10, 15, 20 }, new[] { 6, 12, 18, 24 }, new[] { 8, 16, 24, 32 }, new[] { 2, 3, 4, 5 },
     };
@@ -71,7 +79,6 @@ public static class StageScene
     /// <summary>The control layouts of the Main Menu's options: Classic and Swapped (sticks mirrored).</summary>
     const int ControlLayouts = 2;
 
-    static readonly Dictionary<string, GameObject> effects = new Dictionary<string, GameObject>();
     static GameObject[] playerProjectiles;
     static GameObject trailPiece, tutorialTarget;
     // The game's audio mixer asset with its sfx and music groups.
@@ -94,20 +101,6 @@ public static class StageScene
 
     // ---------------------------------------------------------------- shared assets
 
-    /// <summary>An effect prefab (particles that destroy themselves), made once per name.</summary>
-    public static GameObject Effect(string name)
-    {
-        if (effects.TryGetValue(name, out GameObject fx)) return fx;
-        fx = Kit.Prefab(name);
-        fx.layer = EffectLayer;
-        ParticleSystem particles = Kit.Add<ParticleSystem>(fx);
-        FX effect = Kit.Add<FX>(fx);
-        effect.particleSystemsToStop = new[] { particles };
-        effect.lifetime = 1f;
-        effects[name] = fx;
-        return fx;
-    }
-
     /// <summary>The PlayerProjectile prefab of each weapon.</summary>
     static GameObject[] PlayerProjectiles()
     {
@@ -115,13 +108,7 @@ public static class StageScene
         playerProjectiles = new GameObject[WeaponNames.Length];
         for (int i = 0; i < playerProjectiles.Length; i++)
         {
-            GameObject bullet = Kit.Prefab(WeaponNames[i] + " Projectile");
-            bullet.layer = PlayerProjectileLayer;
-            Kit.Add<SpriteRenderer>(bullet).sprite = Kit.Sprite(WeaponNames[i] + " Projectile");
-            Rigidbody2D rb = Kit.Add<Rigidbody2D>(bullet);
-            rb.gravityScale = 0f;
-            CircleCollider2D normal = Kit.Add<CircleCollider2D>(bullet);
-            normal.radius = 0.1f;
+            GameObject bullet = Kit.Shot(WeaponNames[i] + " Projectile", PlayerProjectileLayer, 0.1f);
             // The trigger trails the bullet, so a bullet that stops at an enemy hits it once; it
             // is on from the start only for the piercing weapon (Start turns it on for the others).
             CircleCollider2D trigger = Kit.Add<CircleCollider2D>(bullet);
@@ -129,8 +116,8 @@ public static class StageScene
             trigger.radius = 0.05f;
             trigger.offset = new Vector2(0f, -0.25f);
             PlayerProjectile projectile = Kit.Add<PlayerProjectile>(bullet);
-            projectile.rb = rb;
-            projectile.normalCollider = normal;
+            projectile.rb = bullet.GetComponent<Rigidbody2D>();
+            projectile.normalCollider = bullet.GetComponent<CircleCollider2D>();
             projectile.piercingTrigger = trigger;
             projectile.damage = WeaponDamage[i];
             projectile.speed = WeaponSpeeds[i];
@@ -138,8 +125,8 @@ public static class StageScene
             projectile.piercing = i == Piercing;
             projectile.explosive = i == Explosive;
             projectile.explosionRadius = 1f;
-            projectile.hitEffect = Effect(i == Explosive ? "Pellet Explosion Effect" : "Bullet Hit Effect");
-            projectile.bounceEffect = Effect("Bullet Bounce Effect");
+            projectile.hitEffect = Kit.Effect(i == Explosive ? "Pellet Explosion Effect" : "Bullet Hit Effect");
+            projectile.bounceEffect = Kit.Effect("Bullet Bounce Effect");
             trigger.enabled = projectile.piercing;
             playerProjectiles[i] = bullet;
         }
@@ -173,7 +160,7 @@ public static class StageScene
         control.impactDamage = 0f;
         control.bulletDamage = 0f;
         control.damageAnimation = "Target Hit";
-        control.deathEffect = Effect("Target Death Effect");
+        control.deathEffect = Kit.Effect("Target Death Effect");
         control.difficultyParticles = Kit.Add<ParticleSystem>(Kit.Obj("Target Difficulty Particles", target));
         control.difficultyGlow = Kit.Add<SpriteRenderer>(Kit.Obj("Target Difficulty Glow", target));
         // Three targets, then four, fill the power bar (7 x 12 = 84 of 80) just before the
@@ -650,40 +637,44 @@ public static class StageScene
             Kit.Add<BoxCollider2D>(wall).size = new Vector2(w, h);
         }
 
-        static void Block(GameObject arena, string name, float x, float y)
+        /// <summary>A piece of the arena that breaks and comes back: tagged as the code finds it, with its sprite and Animator.</summary>
+        static T Breakable<T>(GameObject arena, string tag, string name, float x, float y) where T : MonoBehaviour
         {
             GameObject go = Kit.Obj(name, arena, x, y);
-            go.tag = "Destroyable Block";
-            DestroyableBlock block = Kit.Add<DestroyableBlock>(go);
-            block.graphics = Kit.Add<SpriteRenderer>(go);
-            block.graphics.sprite = Kit.Sprite("Destroyable Block");
-            block.blockCollider = Kit.Add<BoxCollider2D>(go);
+            go.tag = tag;
+            Kit.Add<SpriteRenderer>(go).sprite = Kit.Sprite(tag);
             Kit.Add<Animator>(go);
+            return Kit.Add<T>(go);
+        }
+
+        static void Block(GameObject arena, string name, float x, float y)
+        {
+            DestroyableBlock block = Breakable<DestroyableBlock>(arena, "Destroyable Block", name, x, y);
+            GameObject go = block.gameObject;
+            block.graphics = go.GetComponent<SpriteRenderer>();
+            block.blockCollider = Kit.Add<BoxCollider2D>(go);
             block.breakSound = Kit.Audio(name + " Break Sound", go);
             block.spawnSound = Kit.Audio(name + " Spawn Sound", go);
-            block.breakEffect = Effect("Block Break Effect");
-            block.respawnEffect = Effect("Block Respawn Effect");
+            block.breakEffect = Kit.Effect("Block Break Effect");
+            block.respawnEffect = Kit.Effect("Block Respawn Effect");
             block.health = 150f;
             block.respawnDelay = 30f;
         }
 
         static void Barrel(GameObject arena, string name, float x, float y)
         {
-            GameObject go = Kit.Obj(name, arena, x, y);
-            go.tag = "Explosive Barrel";
-            ExplosiveBarrel barrel = Kit.Add<ExplosiveBarrel>(go);
-            barrel.graphics = Kit.Add<SpriteRenderer>(go);
-            barrel.graphics.sprite = Kit.Sprite("Explosive Barrel");
+            ExplosiveBarrel barrel = Breakable<ExplosiveBarrel>(arena, "Explosive Barrel", name, x, y);
+            GameObject go = barrel.gameObject;
+            barrel.graphics = go.GetComponent<SpriteRenderer>();
             barrel.barrelCollider = Kit.Add<CircleCollider2D>(go);
             barrel.barrelCollider.radius = 0.4f;
-            Kit.Add<Animator>(go);
             barrel.explodeSound = Kit.Audio(name + " Explode Sound", go);
             barrel.spawnSound = Kit.Audio(name + " Spawn Sound", go);
-            barrel.explosionEffect = Effect("Barrel Explosion Effect");
-            barrel.explosionForce = Effect("Barrel Explosion Force");
-            barrel.bigExplosionEffect = Effect("Big Barrel Explosion Effect");
-            barrel.bigExplosionForce = Effect("Big Barrel Explosion Force");
-            barrel.respawnEffect = Effect("Barrel Respawn Effect");
+            barrel.explosionEffect = Kit.Effect("Barrel Explosion Effect");
+            barrel.explosionForce = Kit.Effect("Barrel Explosion Force");
+            barrel.bigExplosionEffect = Kit.Effect("Big Barrel Explosion Effect");
+            barrel.bigExplosionForce = Kit.Effect("Big Barrel Explosion Force");
+            barrel.respawnEffect = Kit.Effect("Barrel Respawn Effect");
             barrel.health = 60f;
             barrel.explosionRadius = 2f;
             barrel.explosionDamage = 250f;
@@ -698,7 +689,7 @@ public static class StageScene
             t.hintHudCG = Kit.Add<CanvasGroup>(hints);
             t.hintText = Kit.Text("Hint Text", hints);
             t.target = TutorialTarget();
-            t.targetSpawnEffect = Effect("Target Spawn Effect");
+            t.targetSpawnEffect = Kit.Effect("Target Spawn Effect");
             t.firstTargetPositions = Positions(go, "First Target", new[] { -4f, 4f, 0f, 4f, 4f, 4f });
             t.secondTargetPositions = Positions(go, "Second Target", new[] { -6f, 0f, 6f, 0f, -3f, -4f, 3f, -4f });
             t.thirdTargetPositions = Positions(go, "Third Target", new[] { -9f, 5f, -9f, -5f, 9f, -5f, 10f, 2f, -2f, -7f });

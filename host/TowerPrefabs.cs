@@ -8,15 +8,15 @@ using UnityEngine.UI;
 /// </summary>
 public static class TowerPrefabs
 {
-    // As the Main Menu's tower cards show them: per tower, four levels of cost (gold), damage per
+    // As the Main Menu's tower cards and hangar show them: per tower, four levels of cost (gold), damage per
     // second, shots per second and range. A shot does the level's dps over its fire rate.
     public static readonly string[] Names = { "Gun Tower", "Missile Tower", "Laser Tower" };
-    // The names the turret canvas shows over a crate (Names are the prefabs' and sprites' names).
+    // The names the turret canvas and the Main Menu show (Names are the prefabs' and sprites' names).
     public static readonly string[] DisplayNames = { "机枪塔", "导弹塔", "激光塔" };
-    static readonly int[][] Costs = { new[] { 100, 150, 250, 400 }, new[] { 150, 225, 350, 500 }, new[] { 200, 300, 450, 650 } };
-    static readonly int[][] Dps = { new[] { 10, 18, 30, 45 }, new[] { 15, 25, 40, 60 }, new[] { 20, 35, 55, 80 } };
-    static readonly int[][] FireRates = { new[] { 2, 3, 4, 5 }, new[] { 1, 1, 2, 2 }, new[] { 5, 6, 8, 10 } };
-    static readonly float[][] Ranges = { new[] { 4f, 4.5f, 5f, 5.5f }, new[] { 5f, 5.5f, 6f, 6.5f }, new[] { 3.5f, 4f, 4.5f, 5f } };
+    public static readonly int[][] Costs = { new[] { 100, 150, 250, 400 }, new[] { 150, 225, 350, 500 }, new[] { 200, 300, 450, 650 } };
+    public static readonly int[][] Dps = { new[] { 10, 18, 30, 45 }, new[] { 15, 25, 40, 60 }, new[] { 20, 35, 55, 80 } };
+    public static readonly int[][] FireRates = { new[] { 2, 3, 4, 5 }, new[] { 1, 1, 2, 2 }, new[] { 5, 6, 8, 10 } };
+    public static readonly float[][] Ranges = { new[] { 4f, 4.5f, 5f, 5.5f }, new[] { 5f, 5.5f, 6f, 6.5f }, new[] { 3.5f, 4f, 4.5f, 5f } };
     static readonly int[] LookSpeeds = { 5, 6, 7, 8 };
 
     static GameObject[] boxes;
@@ -40,7 +40,7 @@ public static class TowerPrefabs
         turretBox.turretName = DisplayNames[tower];
         turretBox.turretPrefab = Turret(tower);
         turretBox.buyRange = 2.5f;
-        turretBox.buildEffect = StageScene.Effect("Build Effect");
+        turretBox.buildEffect = Kit.Effect("Build Effect");
         turretBox.levels = new TurretBox.TurretLevels[Costs[tower].Length];
         for (int l = 0; l < turretBox.levels.Length; l++)
         {
@@ -96,25 +96,20 @@ public static class TowerPrefabs
 
     static GameObject Projectile(int tower)
     {
-        GameObject shot = Kit.Prefab(Names[tower] + " Projectile");
-        shot.layer = StageScene.TurretProjectileLayer;
-        Kit.Add<SpriteRenderer>(shot).sprite = Kit.Sprite("Turret Projectile");
-        Rigidbody2D rb = Kit.Add<Rigidbody2D>(shot);
-        rb.gravityScale = 0f;
-        Kit.Add<CircleCollider2D>(shot).radius = 0.1f;
+        GameObject shot = Kit.Shot(Names[tower] + " Projectile", StageScene.TurretProjectileLayer, 0.1f);
         TurretProjectile projectile = Kit.Add<TurretProjectile>(shot);
-        projectile.rb = rb;
+        projectile.rb = shot.GetComponent<Rigidbody2D>();
         projectile.speed = tower == 1 ? 5f : 10f;
         projectile.lifetime = tower == 1 ? 3f : 1.5f;
-        projectile.hitEffect = StageScene.Effect(tower == 1 ? "Missile Explosion Effect" : "Turret Hit Effect");
-        projectile.bounceEffect = StageScene.Effect("Turret Bounce Effect");
+        projectile.hitEffect = Kit.Effect(tower == 1 ? "Missile Explosion Effect" : "Turret Hit Effect");
+        projectile.bounceEffect = Kit.Effect("Turret Bounce Effect");
         if (tower == 2)
         {
             projectile.blast = true;
             projectile.blastRadius = 4.25f;
-            projectile.hitEffect = StageScene.Effect("Laser Burn Effect");
-            projectile.bigBlastEffect = StageScene.Effect("Big Laser Burn Effect");
-            projectile.bigestBlastEffect = StageScene.Effect("Biggest Laser Burn Effect");
+            projectile.hitEffect = Kit.Effect("Laser Burn Effect");
+            projectile.bigBlastEffect = Kit.Effect("Big Laser Burn Effect");
+            projectile.bigestBlastEffect = Kit.Effect("Biggest Laser Burn Effect");
         }
         else
         {
