@@ -18,6 +18,14 @@ public static class Kit
         return go;
     }
 
+    /// <summary>A point on a body (a fire point, a trail point), on the body's layer.</summary>
+    public static Transform Point(GameObject parent, string name, float x, float y)
+    {
+        GameObject go = Obj(name, parent, x, y);
+        go.layer = parent.layer;
+        return go.transform;
+    }
+
     public static T Add<T>(GameObject go) where T : Component
     {
         return go.AddComponent<T>();

@@ -296,10 +296,10 @@ public static class StageScene
 
             // Fire points sit clear of the ship's collider: the stand-in's physics has no layer
             // collision matrix to keep the ship's own bullets off it.
-            Transform front = Point(ship, "Fire Point", 0f, 0.8f);
-            Transform left = Point(ship, "Fire Point Left", -0.3f, 0.75f);
+            Transform front = Kit.Point(ship, "Fire Point", 0f, 0.8f);
+            Transform left = Kit.Point(ship, "Fire Point Left", -0.3f, 0.75f);
             left.localRotation = Quaternion.Euler(0f, 0f, 15f);
-            Transform right = Point(ship, "Fire Point Right", 0.3f, 0.75f);
+            Transform right = Kit.Point(ship, "Fire Point Right", 0.3f, 0.75f);
             right.localRotation = Quaternion.Euler(0f, 0f, -15f);
             GameObject[] bullets = PlayerProjectiles();
             player.weapons = new PlayerController.Weapon[WeaponNames.Length];
@@ -317,15 +317,8 @@ public static class StageScene
             TrailSpawner trail = Kit.Add<TrailSpawner>(ship);
             trail.prefab = TrailPiece();
             trail.startTimeBetweenSpawns = 0.05f;
-            trail.spawnpoints = new[] { Point(ship, "Trail Point Left", -0.2f, -0.4f), Point(ship, "Trail Point Right", 0.2f, -0.4f) };
+            trail.spawnpoints = new[] { Kit.Point(ship, "Trail Point Left", -0.2f, -0.4f), Kit.Point(ship, "Trail Point Right", 0.2f, -0.4f) };
             Kit.Add<ParticleSystem>(Kit.Obj("Ability Use Effect", ship)).gameObject.layer = EffectLayer;
-        }
-
-        static Transform Point(GameObject parent, string name, float x, float y)
-        {
-            GameObject go = Kit.Obj(name, parent, x, y);
-            go.layer = parent.layer;
-            return go.transform;
         }
 
         void BuildCamera()

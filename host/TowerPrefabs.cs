@@ -74,24 +74,10 @@ public static class TowerPrefabs
         Turret turret = Kit.Add<Turret>(turretObject);
         turret.shootSound = Kit.Audio("Shoot Sound", turretObject);
         turret.projectile = Projectile(tower);
-        if (tower == 2)
-        {
-            // The laser tower burns what comes close: a blast around itself, with no aim.
-            turret.isStatic = true;
-            turret.firePoints = new[] { FirePoint("Fire Point", turretObject, 0f, 0f) };
-        }
-        else
-        {
-            turret.firePoints = new[] { FirePoint("Fire Point", turretObject, 0f, 0.6f) };
-        }
+        // The laser tower burns what comes close: a blast around itself, with no aim.
+        turret.isStatic = tower == 2;
+        turret.firePoints = new[] { Kit.Point(turretObject, "Fire Point", 0f, turret.isStatic ? 0f : 0.6f) };
         return turretObject;
-    }
-
-    static Transform FirePoint(string name, GameObject parent, float x, float y)
-    {
-        GameObject point = Kit.Obj(name, parent, x, y);
-        point.layer = parent.layer;
-        return point.transform;
     }
 
     static GameObject Projectile(int tower)
