@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -49,12 +50,21 @@ public static class Commands
         return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
     }
 
-    /// <summary>Whether the event system would deliver a touch to this object now.</summary>
-    static bool Reachable(Selectable s)
+    /// <summary>Whether the event system would deliver a touch to this control (button, toggle or dragged item) now.</summary>
+    static bool Reachable(Behaviour b)
     {
-        if (!s.isActiveAndEnabled || !s.interactable) return false;
+        return (!(b is Selectable s) || s.interactable) && Raycast(b, true) && !Covered(b);
+    }
+
+    /// <summary>
+    /// Whether a raycast can hit b: shown, its canvases enabled, the nearest with its raycaster on, every
+    /// CanvasGroup above it blocking raycasts and, for a control, interactable.
+    /// </summary>
+    static bool Raycast(Behaviour b, bool control)
+    {
+        if (!b.isActiveAndEnabled) return false;
         bool raycasterFound = false;
-        for (Transform t = s.transform; t != null; t = t.parent)
+        for (Transform t = b.transform; t != null; t = t.parent)
         {
             Canvas canvas = t.GetComponent<Canvas>();
             if (canvas != null && !canvas.enabled) return false;
@@ -65,9 +75,45 @@ public static class Commands
                 raycasterFound = true;
             }
             CanvasGroup group = t.GetComponent<CanvasGroup>();
-            if (group != null && (!group.interactable || !group.blocksRaycasts)) return false;
+            if (group != null && (!group.blocksRaycasts || control && !group.interactable)) return false;
         }
         return raycasterFound;
+    }
+
+    /// <summary>Whether a shown raycast target that covers the screen, or b alone, is drawn above b and takes its touch.</summary>
+    static bool Covered(Behaviour b)
+    {
+        Transform[] order = null;
+        foreach (TouchCover cover in Object.FindObjectsOfType<TouchCover>())
+        {
+            Graphic image = cover.GetComponent<Graphic>();
+            if ((cover.only != null && cover.only != b) || !image.raycastTarget || !Raycast(image, false)) continue;
+            order = order ?? Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Hierarchy).ToArray();
+            if (DrawOrder(image, order).CompareTo(DrawOrder(b, order)) > 0) return true;
+        }
+        return false;
+    }
+
+    static IEnumerable<Transform> Hierarchy(Transform t)
+    {
+        return new[] { t }.Concat(t.Cast<Transform>().SelectMany(Hierarchy));
+    }
+
+    /// <summary>
+    /// Where c is drawn: the sortingOrder of the canvas that sorts it (the nearest that overrides sorting,
+    /// else the root canvas), then its place in the hierarchy.
+    /// </summary>
+    static (int, int) DrawOrder(Component c, Transform[] order)
+    {
+        int sortingOrder = 0;
+        for (Transform t = c.transform; t != null; t = t.parent)
+        {
+            Canvas canvas = t.GetComponent<Canvas>();
+            if (canvas == null) continue;
+            sortingOrder = canvas.sortingOrder;
+            if (canvas.overrideSorting) break;
+        }
+        return (sortingOrder, Array.IndexOf(order, c.transform));
     }
 
     static bool Visible(Behaviour b)
@@ -119,6 +165,7 @@ public static class Commands
         if (item == null || item.GetComponent<IBeginDragHandler>() == null) return "nothing to drag named " + name + "\n";
         IDropHandler drop = target != null ? target.GetComponent<IDropHandler>() : null;
         if (drop == null) return "nowhere to drop named " + targetName + "\n";
+        if (!Reachable((Behaviour)item.GetComponent<IBeginDragHandler>())) return name + " can't be pressed now\n";
         var data = new PointerEventData(null) { pointerDrag = item };
         Deliver(() =>
         {
@@ -161,4 +208,13 @@ public static class Commands
         }
         return sb.ToString();
     }
+}
+
+/// <summary>
+/// The host's mark for a panel's or blocker's extent, which a RectTransform gives in Unity: this object's
+/// image covers the whole screen, or only the control `only`.
+/// </summary>
+public class TouchCover : MonoBehaviour
+{
+    public Selectable only;
 }

@@ -41,6 +41,20 @@ public static class Kit
         return go;
     }
 
+    /// <summary>
+    /// Marks go as a panel or blocker that takes touches (its image, made if it has none) over the whole
+    /// screen, or over `only`; a sortingOrder draws its canvas above the canvases of order 0.
+    /// </summary>
+    public static void Cover(GameObject go, int sortingOrder = 0, Selectable only = null)
+    {
+        if (go.GetComponent<Image>() == null) go.AddComponent<Image>().sprite = Sprite(go.name);
+        go.AddComponent<TouchCover>().only = only;
+        if (sortingOrder == 0) return;
+        Canvas canvas = go.GetComponentInParent<Canvas>();
+        canvas.overrideSorting = true;
+        canvas.sortingOrder = sortingOrder;
+    }
+
     public static Text Text(string name, GameObject parent, string text = "")
     {
         var t = Obj(name, parent).AddComponent<Text>();
@@ -83,6 +97,7 @@ public static class Kit
         fader.blockRaycast.enabled = false;
         fader.image = Image("Fade Image", canvas);
         fader.image.color = Color.black;
+        Cover(fader.image.gameObject, 3);
         fader.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         fader.masterMixerGroup = mixer;
         fader.loadingMainMenu = loadingMainMenu;

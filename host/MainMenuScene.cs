@@ -297,7 +297,7 @@ public static class MainMenuScene
         Btn("Settings", top, menu.SettingsToggle);
 
         GameObject blocker = Kit.Canvas("Raycast Blocker");
-        Kit.Image("Blocker", blocker);
+        Kit.Cover(Kit.Image("Blocker", blocker).gameObject, 2);
         blocker.SetActive(false);
         menu.raycastBlocker = blocker;
 
@@ -343,6 +343,7 @@ public static class MainMenuScene
     {
         GameObject options = Group("Options Canvas", null, "Options Menu Load", "Options Menu Fade");
         menu.optionsMenu = options;
+        Kit.Cover(options);
         Btn("Options Back", options, menu.BTMFOptions);
 
         Button qualityButton = Btn("Quality", options);
@@ -389,6 +390,7 @@ public static class MainMenuScene
         // Credits
         GameObject creditsPanel = Kit.Canvas("Credits Panel", options);
         var credits = Kit.Add<CreditsUI>(creditsPanel);
+        Kit.Cover(creditsPanel, 1);
         credits.canvasGroup = Hidden(Kit.Add<CanvasGroup>(creditsPanel));
         Kit.Text("Credits Text", creditsPanel, "由一个小团队制作. 感谢游玩!");
         Btn("Credits", options, credits.LoadCredits);
@@ -397,6 +399,7 @@ public static class MainMenuScene
         // Clear save
         GameObject clearPanel = Kit.Canvas("Clear Save Panel", options);
         var clear = Kit.Add<ClearSavePanel>(clearPanel);
+        Kit.Cover(clearPanel, 1);
         clear.canvasGroup = Hidden(Kit.Add<CanvasGroup>(clearPanel));
         Kit.Text("Clear Save Question", clearPanel, "确定删除所有进度吗?");
         Btn("Clear Save", options, clear.ShowPanel);
@@ -437,6 +440,7 @@ public static class MainMenuScene
     {
         GameObject canvas = Group("Info Canvas", null, "Info Canvas Load", "Info Canvas Fade");
         var info = Kit.Add<InfoPanelController>(canvas);
+        Kit.Cover(canvas, 1);
         info.canvas = canvas.GetComponent<Canvas>();
         info.canvasGR = canvas.GetComponent<GraphicRaycaster>();
         info.animator = canvas.GetComponent<Animator>();

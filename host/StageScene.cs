@@ -241,6 +241,7 @@ public static class StageScene
         void BuildGameOver()
         {
             GameObject canvas = Kit.Canvas("Game Over Menu", null, false);
+            Kit.Cover(canvas, 1);
             Kit.Add<CanvasGroup>(canvas);
             Animator animator = Kit.Add<Animator>(canvas);
             gameOverMenu = Kit.Add<GameOverMenu>(canvas);
@@ -468,6 +469,7 @@ public static class StageScene
         void Pause()
         {
             GameObject canvas = Kit.Canvas("Pause Menu", null, false);
+            Kit.Cover(canvas, 1);
             Animator animator = Kit.Add<Animator>(canvas);
             pauseMenu = Kit.Add<PauseMenu>(canvas);
             PauseMenu p = pauseMenu;
@@ -705,6 +707,7 @@ public static class StageScene
             t.fourthTargetPositions = Positions(go, "Fourth Target", new[] { 2f, -5f, 6f, -5f, 6f, -1f, 2f, -1f, 4f, 0f });
             // A plain image over the ability button until the ability step.
             t.specialAbilityButtonBlocker = Kit.Image("Ability Button Blocker", hud).gameObject;
+            Kit.Cover(t.specialAbilityButtonBlocker, 0, abilityButton);
 
             t.leftJoystickHint = HintMark("Left Joystick Hint");
             t.rightJoystickHint = HintMark("Right Joystick Hint");

@@ -57,19 +57,21 @@ public class MainMenuTests : GameTest
     {
         Do("wait 0.1");
         Click("Play");
+        Do("wait 0.6"); // the raycast blocker covers the fade
         Assert.Contains("Group A", Buttons());
         Assert.DoesNotContain("Play", Buttons());
-        Do("wait 0.6"); // the raycast blocker covers the fade
         Click("Ship Setup");
+        Do("wait 0.6");
         Assert.Contains("Cycle Ship", Buttons());
         Assert.DoesNotContain("Group A", Buttons());
         Click("Ship Setup Back"); // back to where it came from
+        Do("wait 0.6");
         Assert.Contains("Group A", Buttons());
         Click("Stage Select Back");
         Do("wait 0.6");
         Click("Store");
-        Assert.Contains("Store Weapons", Buttons());
         Do("wait 0.6");
+        Assert.Contains("Store Weapons", Buttons());
         Click("Store Back");
         Do("wait 0.6");
         Assert.DoesNotContain("Store Weapons", Buttons());
@@ -87,8 +89,10 @@ public class MainMenuTests : GameTest
     public void TheStoreSellsWhatThePlayerCanAfford()
     {
         Do("wait 0.1", "key Q", "key Q");
-        Click("Store", "Store Trails");
-        Do("wait 0.2");
+        Click("Store");
+        Do("wait 0.6");
+        Click("Store Trails");
+        Do("wait 0.6");
         string[] buttons = Buttons();
         Assert.Contains("Store Trail 3", buttons); // 100 crystals
         Assert.DoesNotContain("Store Trail 4", buttons); // 200
@@ -98,11 +102,12 @@ public class MainMenuTests : GameTest
         Click("Cancel Purchase");
         Assert.Equal(100, State.crystals);
         Assert.False(SaveManager.Instance.IsTrailOwned(1));
+        Do("wait 0.6");
 
         Click("Store Trail 2", "Confirm Purchase");
         Assert.Equal(50, State.crystals);
         Assert.True(SaveManager.Instance.IsTrailOwned(1));
-        Assert.DoesNotContain("Store Trail 2 Price:", Do("show"));
+        Assert.DoesNotContain("Store Trail 2 Price:", Do("wait 0.6", "show"));
         Click("Store Trail 2"); // owned: no buy menu
         Assert.DoesNotContain("Confirm Purchase", Buttons());
         Assert.True(SaveManager.Instance.IsTowerOwned(0) && !SaveManager.Instance.IsTowerOwned(1)); // item 0 is free
@@ -112,7 +117,9 @@ public class MainMenuTests : GameTest
     public void HangarUpgradesSpendAndReturnPoints()
     {
         Do("wait 0.1");
-        Click("Ship Setup", "Upgrades", "Add Damage", "Add Damage", "Remove Damage", "Add Health");
+        Click("Ship Setup");
+        Do("wait 0.6");
+        Click("Upgrades", "Add Damage", "Add Damage", "Remove Damage", "Add Health");
         string shown = Do("show");
         Assert.Contains("Damage Mult: x1.05", shown);
         Assert.Contains("Points In Damage: x1", shown);
@@ -135,7 +142,9 @@ public class MainMenuTests : GameTest
     public void SkillTreeUnlocksChildrenAndKeepsThemConnected()
     {
         Do("wait 0.1");
-        Click("Ship Setup", "Upgrades");
+        Click("Ship Setup");
+        Do("wait 0.6");
+        Click("Upgrades");
         Assert.DoesNotContain("Offensive Skill 11", Buttons()); // its parent is locked
         Click("Offensive Skill 1");
         Assert.Contains("Offensive Skill 1 Unlock Label: 解锁", Do("show"));
@@ -165,7 +174,9 @@ public class MainMenuTests : GameTest
         SaveManager.Instance.UnlockTower(1);
         SaveManager.Instance.Save("save");
         Do("wait 0.3");
-        Click("Ship Setup", "Cycle Ship");
+        Click("Ship Setup");
+        Do("wait 0.6");
+        Click("Cycle Ship");
         Assert.Equal(1, State.equipedShipIndex);
         Click("Cycle Ship"); // wraps past the unowned ones
         Assert.Equal(0, State.equipedShipIndex);
@@ -191,6 +202,7 @@ public class MainMenuTests : GameTest
         SaveManager.Instance.Save("save");
         Do("wait 0.2");
         Click("Ship Setup");
+        Do("wait 0.6");
         Assert.Equal("", Do("drag Weapon2 Slot2"));
         string shown = Do("wait 0.3", "show");
         Assert.Contains("Slot 2 Weapon: 散射枪", shown);
@@ -209,11 +221,15 @@ public class MainMenuTests : GameTest
     public void TowerInfoAndCardsGoThroughTheLevels()
     {
         Do("wait 0.1");
-        Click("Store", "Store Towers");
+        Click("Store");
+        Do("wait 0.6");
+        Click("Store Towers");
         Assert.Contains("Store Tower 2 Card Level: Lv1", Do("show"));
         Assert.Contains("Store Tower 2 Card Level: Lv2", Do("wait 2", "show"));
 
-        Click("Ship Setup", "Towers");
+        Click("Ship Setup");
+        Do("wait 0.6");
+        Click("Towers");
         string shown = Do("show");
         Assert.Contains("Selected Tower Name: 机枪塔", shown);
         Assert.Contains("Selected Tower Level: Lv1", shown);
@@ -231,7 +247,9 @@ public class MainMenuTests : GameTest
         SaveManager.Instance.UnlockTower(1);
         SaveManager.Instance.Save("save");
         Do("wait 0.3");
-        Click("Ship Setup", "Towers", "Tower 2");
+        Click("Ship Setup");
+        Do("wait 0.6");
+        Click("Towers", "Tower 2");
         string shown = Do("show");
         Assert.Contains("Selected Tower Name: 导弹塔", shown);
         Assert.Contains("Selected Tower Level: Lv1", shown);
@@ -247,7 +265,11 @@ public class MainMenuTests : GameTest
     public void InfoButtonsOpenAndCloseTheInfoPanel()
     {
         Do("wait 0.1");
-        Click("Store", "Store Weapons", "Store Weapon 2 Info");
+        Click("Store");
+        Do("wait 0.6");
+        Click("Store Weapons");
+        Do("wait 0.6");
+        Click("Store Weapon 2 Info");
         string shown = Do("show");
         Assert.Contains("Info Item: 武器: 散射枪", shown);
         Assert.Contains("Info Text: 扇形射出三颗弹丸. 55 dps.", shown);
@@ -302,7 +324,7 @@ public class MainMenuTests : GameTest
         SaveManager.Instance.Save("save");
         Do("wait 0.2", "key Q");
         Click("Ship Setup");
-        Do("drag Weapon2 Slot1", "wait 0.6");
+        Do("wait 0.6", "drag Weapon2 Slot1", "wait 0.6");
         Click("Ship Setup Back");
         Do("wait 0.6");
         Click("Options", "Hints", "Clear Save");
@@ -334,6 +356,7 @@ public class MainMenuTests : GameTest
         GameManager game = GameManager.gameManagerInstance;
         Do("wait 0.1");
         Click("Play");
+        Do("wait 0.6");
         Assert.Contains("Stage 1 Best: 12", Do("show"));
         Assert.Equal(new[] { 1f, 1f, 0f, 0f }, Enumerable.Range(1, 4).Select(m => Alpha("Stage 1 Medal " + m)));
 

@@ -320,7 +320,7 @@ public class StageTests : GameTest
         SaveManager.Instance.UnlockWeapon(1);
         SaveManager.Instance.UnlockWeapon(3);
         PlayerLoop.Run(0.3f);
-        Assert.Equal("", Do("click Ship Setup", "drag Weapon2 Slot2", "drag Weapon4 Slot3"));
+        Assert.Equal("", Do("click Ship Setup", "wait 0.6", "drag Weapon2 Slot2", "drag Weapon4 Slot3"));
         PlayerLoop.Run(0.3f);
         Assert.Equal((0, 1, 3), (State.equipedWeaponFirstIndex, State.equipedWeaponSecondIndex, State.equipedWeaponThirdIndex));
         PlayerController player = Enter("Stage 1");
@@ -350,6 +350,7 @@ public class StageTests : GameTest
     {
         PlayerController player = Enter("Stage 1");
         Assert.Equal("", Do("click Pause Button"));
+        Assert.Equal("Pause Button can't be pressed now\n", Do("click Pause Button")); // the pause menu covers the HUD
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Shown(Find<PauseMenu>().pauseMenuCanvas));
         Vector3 at = player.transform.position;
@@ -432,6 +433,7 @@ public class StageTests : GameTest
             else Stick("aim", Vector3.zero);
 
             if (tutorial.specialAbilityHint.activeSelf && player.power >= 80f) Assert.Equal("", Do("click Ability Button"));
+            else if (tutorial.specialAbilityButtonBlocker.activeSelf && player.power >= 80f) Assert.Equal("Ability Button can't be pressed now\n", Do("click Ability Button"));
             bool toBox = tutorial.towerCrateHint.activeSelf && tutorial.turretCount == 0;
             Stick("move", toBox && (box.transform.position - player.transform.position).magnitude > 1.5f
                 ? box.transform.position - player.transform.position : Vector3.zero);

@@ -7,6 +7,8 @@ namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
+        public int sortingOrder;
+        public bool overrideSorting;
     }
 
     public class CanvasGroup : Behaviour
