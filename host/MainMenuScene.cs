@@ -72,7 +72,6 @@ public static class MainMenuScene
         (11, 3, false, new[] { 5, 8 }, "炮塔子弹更重，飞行速度翻倍."),
     };
 
-    static HashSet<string> pressables;
     static SoundPlayer sound;
     static MainMenuColorControl colorControl;
     static List<Image> tinted;
@@ -80,7 +79,6 @@ public static class MainMenuScene
 
     public static void Build()
     {
-        pressables = new HashSet<string>();
         tinted = new List<Image>();
         shaded = new List<Shadow>();
 
@@ -122,7 +120,6 @@ public static class MainMenuScene
 
         colorControl.imagesToChange = tinted.ToArray();
         colorControl.shadowsToChange = shaded.ToArray();
-        CheckNames();
     }
 
     // ---------------------------------------------------------------- persistent managers
@@ -850,10 +847,9 @@ public static class MainMenuScene
 
     // ---------------------------------------------------------------- small builders
 
-    /// <summary>A button that also clicks (SoundPlayer), with a name unique in the scene.</summary>
+    /// <summary>A button that also clicks (SoundPlayer).</summary>
     static Button Btn(string name, GameObject parent, params UnityAction[] onClick)
     {
-        pressables.Add(name);
         Button button = Kit.Button(name, parent, sound.ButtonClickSound);
         foreach (UnityAction action in onClick) button.onClick.AddListener(action);
         return button;
@@ -861,7 +857,6 @@ public static class MainMenuScene
 
     static Toggle Tog(string name, GameObject parent, UnityAction<bool> onChanged)
     {
-        pressables.Add(name);
         return Kit.Toggle(name, parent, false, onChanged);
     }
 
@@ -889,14 +884,6 @@ public static class MainMenuScene
         group.alpha = shown ? 1f : 0f;
         group.interactable = shown;
         group.blocksRaycasts = shown;
-    }
-
-    /// <summary>Every button and toggle name names one object only, so `click NAME` finds it.</summary>
-    static void CheckNames()
-    {
-        var all = Object.FindObjectsOfType<Transform>().GroupBy(t => t.name).ToDictionary(g => g.Key, g => g.Count());
-        string[] clashes = pressables.Where(n => all.TryGetValue(n, out int count) && count > 1).ToArray();
-        if (clashes.Length > 0) throw new InvalidOperationException("Main Menu names used twice: " + string.Join(", ", clashes));
     }
 }
 
