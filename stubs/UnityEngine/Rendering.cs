@@ -179,11 +179,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Console.Out.WriteLine(message);
-        }
-
         public static void LogError(object message)
         {
             Console.Out.WriteLine("Error: " + message);
