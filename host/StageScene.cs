@@ -631,10 +631,12 @@ public static class StageScene
         void Arena()
         {
             GameObject arena = Kit.Obj("Arena");
-            Wall(arena, "Wall Top", 0f, 10f, 32f, 1f);
-            Wall(arena, "Wall Bottom", 0f, -10f, 32f, 1f);
-            Wall(arena, "Wall Left", -15.5f, 0f, 1f, 20f);
-            Wall(arena, "Wall Right", 15.5f, 0f, 1f, 20f);
+            // The inner faces are at x = ±15 and y = ±9.5; the walls are 10 thick so that a teleport,
+            // which only checks for colliders at its destination, can't land outside them.
+            Wall(arena, "Wall Top", 0f, 14.5f, 50f, 10f);
+            Wall(arena, "Wall Bottom", 0f, -14.5f, 50f, 10f);
+            Wall(arena, "Wall Left", -20f, 0f, 10f, 20f);
+            Wall(arena, "Wall Right", 20f, 0f, 10f, 20f);
             Wall(arena, "Pillar", 0f, 5f, 2f, 1f);
 
             float[,] blocks = { { -5.5f, -5.5f }, { 4f, 2f }, { -8f, 1f }, { 8f, -1f } };

@@ -86,6 +86,13 @@ public class StageTests : GameTest
         Assert.Equal(player.transform.position, Camera.main.transform.position);
         Assert.Contains(Object.FindObjectsOfType<FX>(), fx => fx.name.StartsWith("Trail Piece"));
 
+        // Held toward the right wall and the top one, the ship slides into the corner and stays in the arena.
+        Stick("move", new Vector3(1f, 0.5f));
+        PlayerLoop.Run(3f);
+        Stick("move", Vector3.zero);
+        Assert.InRange(player.transform.position.x, 14f, 15f);
+        Assert.InRange(player.transform.position.y, 8.5f, 9.5f);
+
         Stick("aim", new Vector3(-1f, 0f));
         PlayerLoop.Run(0.1f);
         Assert.InRange(player.transform.up.x, -1.01f, -0.99f);

@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine: plain 2D physics. Bodies move by their velocity each FixedUpdate; circles and
-// boxes (axis-aligned) report overlaps as OnCollisionEnter2D/OnTriggerEnter2D; rays and circle queries.
+// boxes (axis-aligned) report overlaps as OnCollisionEnter2D/OnTriggerEnter2D, and solid colliders (no trigger,
+// no body) stop bodies; rays and circle queries.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -123,11 +124,15 @@ namespace UnityEngine
             return Object.FindObjectsOfType<Collider2D>().Where(c => c.Live).ToList();
         }
 
-        /// <summary>One physics step: bodies move, then each new overlap sends its enter message to both sides.</summary>
+        /// <summary>
+        /// One physics step: bodies move, then each new overlap sends its enter message to both sides, then
+        /// bodies are put back out of the solid colliders they moved into.
+        /// </summary>
         internal static void Simulate(float dt)
         {
+            var moved = new Dictionary<Rigidbody2D, Vector2>();
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
-                if (!body.isKinematic) body.Move(dt);
+                if (!body.isKinematic) { moved[body] = body.position; body.Move(dt); }
             List<Collider2D> all = Colliders();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
@@ -141,6 +146,26 @@ namespace UnityEngine
                 }
             touching.Clear();
             touching.UnionWith(now);
+            List<Collider2D> solid = all.Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
+            ILookup<Rigidbody2D, Collider2D> own = all.Where(c => !c.isTrigger).ToLookup(c => c.attachedRigidbody);
+            foreach (var move in moved) Stop(move.Key, move.Value, own[move.Key], solid);
+        }
+
+        /// <summary>
+        /// Undoes the move of a body that went into a solid collider along x, else y, else both, so it slides
+        /// along walls and stops on that axis. A body already inside before its move is left to move out.
+        /// </summary>
+        static void Stop(Rigidbody2D body, Vector2 from, IEnumerable<Collider2D> own, List<Collider2D> solid)
+        {
+            Vector2 to = body.position;
+            foreach (Vector2 p in new[] { to, new Vector2(from.x, to.y), new Vector2(to.x, from.y), from })
+            {
+                body.position = p;
+                if (own.Any(c => solid.Any(s => Overlap(c, s)))) continue;
+                body.velocity = new Vector2(p.x == to.x ? body.velocity.x : 0f, p.y == to.y ? body.velocity.y : 0f);
+                return;
+            }
+            body.position = to;
         }
 
         static void Enter(Collider2D a, Collider2D b)
