@@ -140,7 +140,7 @@ public static class EnemyPrefabs
     /// The root every enemy shares: tag, layer, body, collider, sprite, Animator (EnemyControl plays the damage
     /// state on it), EnemyControl with its effects, difficulty particles and glow, and EnemyDrop.
     /// </summary>
-    static GameObject Root(string name, float radius, float health, float impactDamage, float bulletDamage,
+    public static GameObject Root(string name, float radius, float health, float impactDamage, float bulletDamage,
         int gold, int xp, int crystals, float power, out EnemyControl control)
     {
         GameObject root = Kit.Prefab(name);
@@ -514,8 +514,7 @@ public static class EnemyPrefabs
     {
         var e = Boss<LaserEnemyBOSS>("Laser Enemy BOSS", "LaserEnemy", 1000f, 20f, 0.15f);
         GameObject root = e.gameObject;
-        EnemyControl ec = root.GetComponent<EnemyControl>();
-        ec.isLaser = true;
+        root.GetComponent<EnemyControl>().isLaser = true;
         e.graphics = Graphics(root, "Laser Enemy BOSS");
         e.laserSound = Kit.Audio("Laser Sound", root);
         e.shootEffect = Kit.Effect("Laser Shoot Effect", 0.5f, false);

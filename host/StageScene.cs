@@ -148,32 +148,14 @@ public static class StageScene
     static GameObject TutorialTarget()
     {
         if (tutorialTarget != null) return tutorialTarget;
-        GameObject target = Kit.Prefab("Target");
-        target.tag = "Enemy";
-        target.layer = EnemyLayer;
-        Kit.Add<SpriteRenderer>(target).sprite = Kit.Sprite("Target");
-        Kit.Add<Rigidbody2D>(target).isKinematic = true;
-        Kit.Add<CircleCollider2D>(target).radius = 0.4f;
-        Kit.Add<Animator>(target);
-        EnemyControl control = Kit.Add<EnemyControl>(target);
-        control.health = 40f;
-        control.impactDamage = 0f;
-        control.bulletDamage = 0f;
-        control.damageAnimation = "Target Hit";
-        control.deathEffect = Kit.Effect("Target Death Effect");
-        control.difficultyParticles = Kit.Add<ParticleSystem>(Kit.Obj("Target Difficulty Particles", target));
-        control.difficultyGlow = Kit.Add<SpriteRenderer>(Kit.Obj("Target Difficulty Glow", target));
         // Three targets, then four, fill the power bar (7 x 12 = 84 of 80) just before the
         // ability step; the twelve before the tower step give the 108 gold that the Gun Tower's
         // first level (100) needs.
-        EnemyDrop drop = Kit.Add<EnemyDrop>(target);
-        drop.gold = 9;
-        drop.xp = 10;
-        drop.crystals = 1;
-        drop.power = 12f;
-        control.enemyDrop = drop;
-        tutorialTarget = target;
-        return target;
+        tutorialTarget = EnemyPrefabs.Root("Target", 0.4f, 40f, 0f, 0f, 9, 10, 1, 12f, out EnemyControl control);
+        tutorialTarget.GetComponent<Rigidbody2D>().isKinematic = true;
+        control.damageAnimation = "Target Hit";
+        control.deathEffect = Kit.Effect("Target Death Effect");
+        return tutorialTarget;
     }
 
     // ---------------------------------------------------------------- the scene

@@ -26,24 +26,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 v = this;
-                v.Normalize();
-                return v;
-            }
-        }
-
-        public void Normalize()
-        {
-            float m = magnitude;
-            if (m > 1e-5f)
-            {
-                x /= m;
-                y /= m;
-            }
-            else
-            {
-                x = 0f;
-                y = 0f;
+                float m = magnitude;
+                return m > 1e-5f ? this / m : new Vector2(0f, 0f);
             }
         }
 
@@ -97,26 +81,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 v = this;
-                v.Normalize();
-                return v;
-            }
-        }
-
-        public void Normalize()
-        {
-            float m = magnitude;
-            if (m > 1e-5f)
-            {
-                x /= m;
-                y /= m;
-                z /= m;
-            }
-            else
-            {
-                x = 0f;
-                y = 0f;
-                z = 0f;
+                float m = magnitude;
+                return m > 1e-5f ? this / m : new Vector3(0f, 0f, 0f);
             }
         }
 
@@ -194,10 +160,9 @@ namespace UnityEngine
             return d < 1e-12f ? identity : new Quaternion(-q.x / d, -q.y / d, -q.z / d, q.w / d);
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
+            t = Mathf.Clamp01(t);
             // Take the short way round, as Unity does.
             if (Dot(a, b) < 0f)
             {
