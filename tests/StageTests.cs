@@ -102,6 +102,19 @@ public class StageTests : GameTest
 
         var colors = Find<StageColorController>();
         Assert.Equal(colors.grid.GetComponent<UnityEngine.Tilemaps.Tilemap>().color, colors.bg.sharedMaterial.color);
+
+        // An enemy that meets the barrel at (7, 5) on its way from the spawn point slides round it and reaches the ship.
+        Stick("aim", Vector3.zero);
+        Find<WaveSpawner>().enabled = false;
+        player.transform.position = Vector3.zero;
+        GameObject enemy = Spawn("ChargeEnemy", new Vector3(11f, 7f));
+        float nearest = float.PositiveInfinity;
+        for (float t = 0f; t < 5f; t += PlayerLoop.StepSeconds)
+        {
+            PlayerLoop.Step();
+            nearest = Mathf.Min(nearest, Vector3.Distance(enemy.transform.position, player.transform.position));
+        }
+        Assert.InRange(nearest, 0f, 3f);
     }
 
     // ---- issue 3 and job 21: shooting, dying, game over ----

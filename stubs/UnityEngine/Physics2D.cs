@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine: plain 2D physics. Bodies move by their velocity each FixedUpdate; circles and
 // boxes (axis-aligned) report overlaps as OnCollisionEnter2D/OnTriggerEnter2D, and solid colliders (no trigger,
-// no body) stop bodies; rays and circle queries.
+// no body) stop bodies or push round ones out; rays and circle queries.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -152,11 +152,23 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Undoes the move of a body that went into a solid collider along x, else y, else both, so it slides
-        /// along walls and stops on that axis. A body already inside before its move is left to move out.
+        /// Puts a body's round collider out of a solid collider along the line from the solid's nearest point,
+        /// keeping the velocity along the surface, so it slides round obstacles. What still overlaps (box against
+        /// box) has its move undone along x, else y, else both, stopping on that axis; a body already inside
+        /// before its move is left to move out.
         /// </summary>
         static void Stop(Rigidbody2D body, Vector2 from, IEnumerable<Collider2D> own, List<Collider2D> solid)
         {
+            foreach (Collider2D c in own.Where(c => c.Radius >= 0f))
+                foreach (Collider2D s in solid.Where(s => Overlap(c, s)))
+                {
+                    Vector2 e = s.Extents, d = c.Center - s.Center;
+                    if (s.Radius < 0f) d -= new Vector2(Mathf.Clamp(d.x, -e.x, e.x), Mathf.Clamp(d.y, -e.y, e.y));
+                    if (d.sqrMagnitude < 1e-12f) continue;
+                    Vector2 normal = d.normalized;
+                    body.position += normal * (c.Radius + Mathf.Max(s.Radius, 0f) - d.magnitude + 1e-4f);
+                    body.velocity -= normal * Mathf.Min(Vector2.Dot(body.velocity, normal), 0f);
+                }
             Vector2 to = body.position;
             foreach (Vector2 p in new[] { to, new Vector2(from.x, to.y), new Vector2(to.x, from.y), from })
             {
