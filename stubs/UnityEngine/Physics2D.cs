@@ -162,8 +162,7 @@ namespace UnityEngine
             foreach (Collider2D c in own.Where(c => c.Radius >= 0f))
                 foreach (Collider2D s in solid.Where(s => Overlap(c, s)))
                 {
-                    Vector2 e = s.Extents, d = c.Center - s.Center;
-                    if (s.Radius < 0f) d -= new Vector2(Mathf.Clamp(d.x, -e.x, e.x), Mathf.Clamp(d.y, -e.y, e.y));
+                    Vector2 d = c.Center - Nearest(s, c.Center);
                     if (d.sqrMagnitude < 1e-12f) continue;
                     Vector2 normal = d.normalized;
                     body.position += normal * (c.Radius + Mathf.Max(s.Radius, 0f) - d.magnitude + 1e-4f);
@@ -206,16 +205,12 @@ namespace UnityEngine
 
         static bool Overlap(Collider2D a, Collider2D b)
         {
-            Vector2 d = b.Center - a.Center;
-            if (a.Radius >= 0f && b.Radius >= 0f) return d.magnitude <= a.Radius + b.Radius;
             if (a.Radius >= 0f || b.Radius >= 0f)
             {
-                Collider2D circle = a.Radius >= 0f ? a : b, box = circle == a ? b : a;
-                Vector2 e = box.Extents, c = circle.Center - box.Center;
-                var nearest = new Vector2(Mathf.Clamp(c.x, -e.x, e.x), Mathf.Clamp(c.y, -e.y, e.y));
-                return (c - nearest).magnitude <= circle.Radius;
+                Collider2D circle = a.Radius >= 0f ? a : b, other = circle == a ? b : a;
+                return Touches(other, circle.Center, circle.Radius);
             }
-            Vector2 ea = a.Extents, eb = b.Extents;
+            Vector2 d = b.Center - a.Center, ea = a.Extents, eb = b.Extents;
             return Mathf.Abs(d.x) <= ea.x + eb.x && Mathf.Abs(d.y) <= ea.y + eb.y;
         }
 
@@ -279,11 +274,15 @@ namespace UnityEngine
 
         static bool Touches(Collider2D c, Vector2 point, float radius)
         {
-            Vector2 d = point - c.Center;
-            if (c.Radius >= 0f) return d.magnitude <= radius + c.Radius;
-            Vector2 e = c.Extents;
-            var nearest = new Vector2(Mathf.Clamp(d.x, -e.x, e.x), Mathf.Clamp(d.y, -e.y, e.y));
-            return (d - nearest).magnitude <= radius;
+            return (point - Nearest(c, point)).magnitude <= radius + Mathf.Max(c.Radius, 0f);
+        }
+
+        /// <summary>The point of the shape's core nearest to a point: a circle's centre, or the clamped point of a box.</summary>
+        static Vector2 Nearest(Collider2D c, Vector2 point)
+        {
+            if (c.Radius >= 0f) return c.Center;
+            Vector2 e = c.Extents, d = point - c.Center;
+            return c.Center + new Vector2(Mathf.Clamp(d.x, -e.x, e.x), Mathf.Clamp(d.y, -e.y, e.y));
         }
     }
 }
