@@ -12,6 +12,8 @@ public class IntroTutorialCanvas : MonoBehaviour
         if (SaveManager.Instance.gameInfo.firstTimeLaunching == true)
         {
             FindObjectOfType<HintsToggle>().On();
+            // Stored at once: the hints toggle's Start reloads the save and may run after this one.
+            SaveManager.Instance.Save("save");
             SaveManager.Instance.gameInfo.firstTimeLaunching = false;
         }
         else

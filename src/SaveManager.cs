@@ -455,7 +455,8 @@ public class SaveState
         highQuality = true;
         highFps = true;
 
-        upgradePoints = 888888;
+        // One point is earned a level (ShipSetup.ResetUpgrades gives back as many).
+        upgradePoints = 0;
 
         hintsOn = true;
     }

@@ -27,7 +27,7 @@ public class SelectedTowerInfo : MonoBehaviour {
         selectedTower = tower;
         towerName.text = selectedTower.towerName;
         turretImage.sprite = selectedTower.levelImages[0];
-        cost.text = selectedTower.levelCosts[0].ToString() + " gold";
+        cost.text = selectedTower.levelCosts[0].ToString() + " 金币";
         dps.text = selectedTower.levelDps[0].ToString();
         fireRate.text = selectedTower.levelFireRates[0].ToString();
         range.text = selectedTower.levelRange[0].ToString();
@@ -77,7 +77,7 @@ public class SelectedTowerInfo : MonoBehaviour {
         }
 
         turretImage.sprite = selectedTower.levelImages[currentLevel];
-        cost.text = selectedTower.levelCosts[currentLevel].ToString() + " gold";
+        cost.text = selectedTower.levelCosts[currentLevel].ToString() + " 金币";
         dps.text = selectedTower.levelDps[currentLevel].ToString();
         fireRate.text = selectedTower.levelFireRates[currentLevel].ToString();
         range.text = selectedTower.levelRange[currentLevel].ToString();

@@ -386,8 +386,9 @@ public class ShipSetup : MonoBehaviour
         {
             skillButtons[i].ClearSkill();
         }
-        // Assumes one upgrade point per level; spentUpgradePoints is not reset here.
+        // Assumes one upgrade point per level; every point is returned, so none stay spent.
         SaveManager.Instance.state.upgradePoints = SaveManager.Instance.state.level;
+        SaveManager.Instance.state.spentUpgradePoints = 0;
         SaveManager.Instance.state.pointsInHealth = 0;
         SaveManager.Instance.state.pointsInDamage = 0;
         SaveManager.Instance.state.pointsInSpeed = 0;

@@ -376,9 +376,10 @@ public class SkillButton : MonoBehaviour {
 			{
 				SaveManager.Instance.RemoveDefensiveSkill (skillIndex);
 			}
-			SaveManager.Instance.state.upgradePoints += upgradePointCost;
 			if (purchased == true)
 			{
+				// Only what was bought is refunded.
+				SaveManager.Instance.state.upgradePoints += upgradePointCost;
 				animator.Play ("Skill Button Remove",-1,0f);
 			}
 			purchased = false;
@@ -396,8 +397,8 @@ public class SkillButton : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Clears the save entry before calling RemoveSkill, which may refund again if its check
-	/// passes; non-starter nodes are then locked.
+	/// Clears the save entry before calling RemoveSkill, which refunds a bought skill if its check
+	/// passes; else the refund is given here. Non-starter nodes are then locked.
 	/// </summary>
 	public void ClearSkill ()
 	{
@@ -423,6 +424,8 @@ public class SkillButton : MonoBehaviour {
 		}
 		if (purchased == true)
 		{
+			// RemoveSkill kept it for a purchased child and gave nothing back.
+			SaveManager.Instance.state.upgradePoints += upgradePointCost;
 			animator.Play ("Skill Button Remove",-1,0f);
 		}
 		purchased = false;

@@ -53,14 +53,16 @@ public class WeaponSlot : MonoBehaviour, IDropHandler
         else if (transform.childCount == 0)
         {
             hasNewChild = false;
+            // Empty at load: there is no load-time item, so the next one is a real equip.
+            bootedUp = true;
         }
 
 
     }
 
     /// <summary>
-    /// The first call only records that the slot has booted, so the item placed at load time gets
-    /// no sound or particles.
+    /// Until the slot has booted a call only records it, so the item placed at load time gets no
+    /// sound or particles.
     /// </summary>
     void Effects()
     {

@@ -119,18 +119,23 @@ public class MainMenuTests : GameTest
         Do("wait 0.1");
         Click("Ship Setup");
         Do("wait 0.6");
-        Click("Upgrades", "Add Damage", "Add Damage", "Remove Damage", "Add Health");
+        Click("Upgrades", "Add Damage");
         string shown = Do("show");
+        Assert.Contains("Upgrade Points: 升级点 : 0", shown); // a new player has none
+        Assert.Contains("Damage Mult: x1\n", shown);
+        Do("key W", "key W", "key W");
+        Click("Reset Upgrades", "Add Damage", "Add Damage", "Remove Damage", "Add Health");
+        shown = Do("show");
         Assert.Contains("Damage Mult: x1.05", shown);
         Assert.Contains("Points In Damage: x1", shown);
         Assert.Contains("Health Amount: 105", shown);
-        Assert.Contains("Upgrade Points: 升级点 : 888886", shown);
+        Assert.Contains("Upgrade Points: 升级点 : 1", shown);
         Click("Upgrades");
         Assert.Contains("Slot 1 Dps: 42dps", Do("wait 0.2", "show"));
 
         Click("Upgrades", "Reset Upgrades");
         shown = Do("show");
-        Assert.Contains("Upgrade Points: 升级点 : 0", shown); // one point a level
+        Assert.Contains("Upgrade Points: 升级点 : 3", shown); // one point a level
         Assert.Contains("Damage Mult: x1", shown);
         Click("Window Swap");
         Assert.Contains("Middle Panel Name: Abilities", Do("show"));
@@ -141,16 +146,16 @@ public class MainMenuTests : GameTest
     [Fact] // job 5
     public void SkillTreeUnlocksChildrenAndKeepsThemConnected()
     {
-        Do("wait 0.1");
+        Do("wait 0.1", "key W", "key W", "key W");
         Click("Ship Setup");
         Do("wait 0.6");
-        Click("Upgrades");
+        Click("Upgrades", "Reset Upgrades"); // one point a level
         Assert.DoesNotContain("Offensive Skill 11", Buttons()); // its parent is locked
         Click("Offensive Skill 1");
         Assert.Contains("Offensive Skill 1 Unlock Label: 解锁", Do("show"));
         Click("Offensive Skill 1 Unlock", "Offensive Skill 11", "Offensive Skill 11 Unlock");
         Assert.True(SaveManager.Instance.IsOffensiveSkillUnlocked(1) && SaveManager.Instance.IsOffensiveSkillUnlocked(11));
-        Assert.Equal(888888 - 3, State.upgradePoints);
+        Assert.Equal(0, State.upgradePoints);
         Do("wait 0.2");
         var arrow = GameObject.Find("Offensive Arrow 1-11").GetComponent<SkillArrow>();
         Assert.Equal(arrow.purchasedColor, arrow.GetComponent<Image>().color);
@@ -161,7 +166,7 @@ public class MainMenuTests : GameTest
         Assert.DoesNotContain("Offensive Skill 1 Unlock", Buttons());
         Click("Offensive Skill 1 Close", "Offensive Skill 11", "Offensive Skill 11 Unlock", "Offensive Skill 1", "Offensive Skill 1 Unlock");
         Assert.False(SaveManager.Instance.IsOffensiveSkillUnlocked(1));
-        Assert.Equal(888888, State.upgradePoints);
+        Assert.Equal(3, State.upgradePoints);
         Assert.DoesNotContain("Offensive Skill 11", Buttons());
     }
 
