@@ -109,12 +109,10 @@ public static class StageScene
         for (int i = 0; i < playerProjectiles.Length; i++)
         {
             GameObject bullet = Kit.Shot(WeaponNames[i] + " Projectile", PlayerProjectileLayer, 0.1f);
-            // The trigger trails the bullet, so a bullet that stops at an enemy hits it once; it
-            // is on from the start only for the piercing weapon (Start turns it on for the others).
+            // The piercing weapon's trigger: on from the start only for it (Start turns it off for the others).
             CircleCollider2D trigger = Kit.Add<CircleCollider2D>(bullet);
             trigger.isTrigger = true;
             trigger.radius = 0.05f;
-            trigger.offset = new Vector2(0f, -0.25f);
             PlayerProjectile projectile = Kit.Add<PlayerProjectile>(bullet);
             projectile.rb = bullet.GetComponent<Rigidbody2D>();
             projectile.normalCollider = bullet.GetComponent<CircleCollider2D>();

@@ -23,7 +23,7 @@ public class DestroyableBlock : MonoBehaviour
     private Animator animator;
     private PlayerController player;
     private CameraController camControl;
-    private bool readyToRespawn = true;
+    private bool readyToRespawn;
 
     [Header("Attributes")]
     public float health = 250f;
@@ -35,8 +35,8 @@ public class DestroyableBlock : MonoBehaviour
         player = FindObjectOfType<PlayerController>();
         camControl = FindObjectOfType<CameraController>();
         maxHealth = health;
-        // Polled four times a second from the start; readyToRespawn begins true, so the first call
-        // shows the block again, which leaves it unchanged if it is already visible.
+        // Polled four times a second from the start; readyToRespawn begins false, so an intact
+        // block is not respawned until Regenerate has run after a break.
         InvokeRepeating("CheckIfCanSpawn", 0f, 0.25f);
     }
 

@@ -32,7 +32,7 @@ public class ExplosiveBarrel : MonoBehaviour
     public float explosionRadius = 2f;
     public float explosionDamage = 250f;
     public float respawnDelay = 60f;
-    private bool readyToRespawn = true;
+    private bool readyToRespawn;
 
     public void Start()
     {

@@ -76,7 +76,8 @@ public class PlayerProjectile : MonoBehaviour
         }
         else
         {
-            piercingTrigger.enabled = true;
+            // The others keep only the solid collider, so an enemy they hit takes damage once.
+            piercingTrigger.enabled = false;
         }
 
         // Assignes stun chance
@@ -109,10 +110,11 @@ public class PlayerProjectile : MonoBehaviour
     private void Update()
     {
         // No more bounces left, hit the enemy and get destroyed
-        if(numberOfBounces < 0)
+        if(numberOfBounces < 0 && !alreadyDestroyed)
         {
             // Checked every frame because the bounce counter is lowered in the collision callback;
-            // this destroys the bullet on the frame after its last allowed collision.
+            // this destroys the bullet on the frame after its last allowed collision, unless that
+            // collision already ended it with Hit().
             Hit();
         }
     } // Replaced Old Collision Algorithm
@@ -219,7 +221,7 @@ public class PlayerProjectile : MonoBehaviour
             // A successfull attempt at stunning an enemy
             if (stunAtempt <= stunChance)
             {
-                collider.GetComponentInParent<EnemyControl>().TakeDamage(damage, stun);
+                collider.GetComponentInParent<EnemyControl>().TakeDamage(damage, true);
             }
             else
             {

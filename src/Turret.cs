@@ -37,8 +37,8 @@ public class Turret : MonoBehaviour
         layerMask = 1 << 8 | 1 << 10 | 1 << 11 | 1 << 12 | 1 << 15 | 1 << 16 | 1 << 17 | 1 << 18 | 1 << 19 | 1 << 21 | 1 << 23;
         layerMask = ~layerMask;
 
-        // Line of sight is refreshed every 0.05 s instead of each frame, so the result can lag the
-        // enemy slightly.
+        // Line of sight is also refreshed every 0.05 s toward the last enemy recorded; Update casts
+        // it afresh for each candidate before using it.
         InvokeRepeating("CastRays", 0, 0.05f);
     }
 
@@ -46,8 +46,7 @@ public class Turret : MonoBehaviour
     {
         if (enemyCollider != null)
         {
-            // Only one ray is cast, toward the last enemy recorded, and its result is reused for
-            // every candidate in Update.
+            // One ray, toward the enemy recorded last.
             targetCheck = Physics2D.Raycast(transform.position, enemyCollider.transform.position - transform.position, Mathf.Infinity, layerMask);
         }
     }
@@ -69,8 +68,9 @@ public class Turret : MonoBehaviour
                 if (enemy.CompareTag("Enemy"))
                 {
                     // Records every tagged enemy in turn, so after the loop it holds the last one
-                    // found, not the nearest.
+                    // found, not the nearest; the ray is cast toward this one, so its result is its own.
                     enemyCollider = enemy;
+                    CastRays();
 
                     // A candidate counts only if the ray's first hit is an enemy; terrain in front
                     // blocks firing.

@@ -188,16 +188,14 @@ public class TurretBox : MonoBehaviour
             {
                 cost = levels[turretLevel + 1].cost;
             }
+
+            turretLevelText = "Lv" + (turretLevel + 2);
         }
         else
         {
             maxLevelReached = true;
             turretLevelText = "LvMAX";
         }
-
-        // Runs after the max branch, so the label becomes "Lv" plus a number even at the top
-        // level.
-        turretLevelText = "Lv" + (turretLevel + 2);
 
         turret.lookSpeed = levels[turretLevel].newLookSpeed;
 

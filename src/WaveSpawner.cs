@@ -338,6 +338,12 @@ public class WaveSpawner : MonoBehaviour
             inWaveCount.Add(spawnLists[i].amountToSpawn);
         }
 
+        // Set before the gap is computed, so the new timing holds from this wave on.
+        if (waves[currentControlledWave].controlledWave.updateTimeBetweenSpawns)
+        {
+            timeBetweenSpawns = waves[currentControlledWave].controlledWave.newTimeBetweenSpawns;
+        }
+
         float newTimeBetweenSpawns = timeBetweenSpawns;
 
         if (useMultiplier)
@@ -364,11 +370,6 @@ public class WaveSpawner : MonoBehaviour
                         enemies.Add(enemyLevels[i].enemies[d]);
                 }
             }
-        }
-
-        if (waves[currentControlledWave].controlledWave.updateTimeBetweenSpawns)
-        {
-            timeBetweenSpawns = waves[currentControlledWave].controlledWave.newTimeBetweenSpawns;
         }
 
         if (waves[currentControlledWave].controlledWave.updateMaxEnemyCount)
@@ -527,10 +528,9 @@ public class WaveSpawner : MonoBehaviour
             if (spawnedEnemies.Count == maxActiveAtOnce)
                 yield return new WaitUntil(CanSpawnEnemies);
 
-            // Uses a fixed 0.02 per wave, recomputed before every spawn, replacing the value set
-            // by SpawnControlledWave.
+            // Recomputed before every spawn with the configured increase, as SpawnControlledWave set it.
             if ((nextWave+1) >= waveToBeginIncreasingEnemytDifficulty)
-            SaveManager.Instance.state.enemyDifficultyMult = 1 + (((nextWave + 1) - waveToBeginIncreasingEnemytDifficulty) * .02f);
+            SaveManager.Instance.state.enemyDifficultyMult = 1 + (((nextWave + 1) - waveToBeginIncreasingEnemytDifficulty) * difficultyIncreasePerWave);
 
             Transform _sp = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)];
             GameObject spawnedEnemy = Instantiate(enemies[currentEnemyBeingSpawned], _sp.position, Quaternion.identity); //Instantiate the enemy!

@@ -117,14 +117,37 @@ public class StageTests : GameTest
         Assert.InRange(nearest, 0f, 3f);
     }
 
-    // ---- issue 3 and job 21: shooting, dying, game over ----
+    // ---- jobs 14 and 21, issue 3: shooting, dying, game over ----
 
     [Fact]
     public void ShotsKillAnEnemyAndZeroHealthEndsInTheGameOverMenuWithMedals()
     {
         PlayerController player = Enter("Stage 1");
         Find<WaveSpawner>().enabled = false;
-        GameObject enemy = Spawn("ShootingEnemy", player.transform.position + new Vector3(0f, 4f));
+        // A bullet that stops at an enemy just ahead hurts it once.
+        GameObject enemy = Spawn("ShootingEnemy", player.transform.position + new Vector3(0f, 1f));
+        EnemyControl control = enemy.GetComponent<EnemyControl>();
+        PlayerLoop.Step();
+        float health = control.health;
+        Stick("aim", new Vector3(0f, 1f));
+        PlayerLoop.Step();
+        Stick("aim", Vector3.zero);
+        PlayerLoop.Run(0.2f);
+        Assert.Equal(health - 20f * State.damageMult, control.health);
+
+        // Railgun bullets through it roll the stun of skill 10 (5 %) afresh on each hit.
+        SaveManager.Instance.UnlockOffensiveSkill(10);
+        int stuns = 0;
+        for (int i = 0; i < 500; i++)
+        {
+            GameObject shot = Object.Instantiate(player.weapons[3].projectile, enemy.transform.position, Quaternion.identity);
+            control.stunned = false;
+            control.health = player.health = 100f;
+            PlayerLoop.Step();
+            if (control.stunned) stuns++;
+            Object.Destroy(shot);
+        }
+        Assert.InRange(stuns, 7, 500);
         Assert.True(ShootDown(player, enemy, 6f), "the enemy survived 6 s of fire");
         Assert.Equal(1, Find<GameOverMenu>().enemiesKilled);
         Assert.True(player.gold > 0);
@@ -281,7 +304,13 @@ public class StageTests : GameTest
         Assert.Equal(box.levels[1].newDamage, turret.damage);
         Assert.Equal(box.levels[1].newRange, turret.range);
 
+        // The nearer enemy is behind a wall, the one found last is in sight: the tower takes the one in sight.
+        GameObject wall = new GameObject("Wall");
+        wall.transform.position = box.transform.position + new Vector3(0f, -1f);
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.3f);
+        Spawn("FloatingEnemy", box.transform.position + new Vector3(0f, -2f)).GetComponent<Rigidbody2D>().isKinematic = true;
         GameObject enemy = Spawn("FloatingEnemy", box.transform.position + new Vector3(-2.5f, 0f));
+        enemy.GetComponent<Rigidbody2D>().isKinematic = true;
         EnemyControl control = enemy.GetComponent<EnemyControl>();
         float health = control.health;
         bool fired = false;
