@@ -31,8 +31,8 @@ public class EnemyProjectile : MonoBehaviour
     private void Update()
     {
         // The bounce counter goes negative only after a collision when it was already zero, so
-        // that is the collision that ends the projectile.
-        if (numberOfBounces < 0) Hit();
+        // that is the collision that ends the projectile, unless it already ended it with Hit().
+        if (numberOfBounces < 0 && !alreadyDestroyed) Hit();
     }
 
     private void FixedUpdate()

@@ -92,8 +92,8 @@ public class TurretProjectile : MonoBehaviour
     void Update()
     {
         // Goes below zero only after a collision with numberOfBounces already at 0, so 0 means one
-        // bounce-free hit.
-        if (numberOfBounces < 0)
+        // bounce-free hit; a collision that already ended the shot with Hit() is not ended twice.
+        if (numberOfBounces < 0 && !alreadyDestroyed)
         {
             Hit();
         }
