@@ -389,7 +389,7 @@ public class BurstEnemyBOSS : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -554,13 +554,16 @@ public class BurstEnemyBOSS : MonoBehaviour
             hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = hitRight ? hitRight.distance : Mathf.Infinity;
+            float left = hitLeft ? hitLeft.distance : Mathf.Infinity;
             // Picks the side with the longer ray; equal distances keep the previous avoidDir.
-            if (hitRight.distance > hitLeft.distance) 
+            if (right > left) 
             {
                 avoidDir = 0;
             }
 
-            if (hitLeft.distance > hitRight.distance) 
+            if (left > right) 
             {
                 avoidDir = 1;
             }

@@ -123,11 +123,10 @@ public class BurstEnemy : MonoBehaviour
 
     private void CheckLineOfSight()
     {
-        // This assumes the ray always hits something. If the ray hits nothing, collider is null
-        // and CompareTag throws.
+        // A ray that hits nothing has no collider, and sees no player.
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -237,7 +236,7 @@ public class BurstEnemy : MonoBehaviour
             }
         }
 
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if (enemyControl.stunned)
             {
@@ -338,14 +337,17 @@ public class BurstEnemy : MonoBehaviour
             RaycastHit2D rightCheck = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D leftCheck = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = rightCheck ? rightCheck.distance : Mathf.Infinity;
+            float left = leftCheck ? leftCheck.distance : Mathf.Infinity;
             // It dodges toward the side with the farther hit. When the two distances are equal,
             // avoidDir keeps its previous value.
-            if (rightCheck.distance > leftCheck.distance)
+            if (right > left)
             {
                 avoidDir = 0;
             }
 
-            if (leftCheck.distance > rightCheck.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

@@ -142,11 +142,10 @@ public class ChargeEnemy : MonoBehaviour
 
     private void CheckLineOfSight()
     {
-        // This assumes the ray always hits something. A miss leaves collider null and makes
-        // CompareTag throw.
+        // A ray that hits nothing has no collider, and sees no player.
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -238,7 +237,7 @@ public class ChargeEnemy : MonoBehaviour
             }
         }
 
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if (enemyControl.stunned)
             {
@@ -319,12 +318,15 @@ public class ChargeEnemy : MonoBehaviour
             RaycastHit2D rightCheck = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, rayHitLayerMask);
             RaycastHit2D leftCheck = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, rayHitLayerMask);
 
-            if (rightCheck.distance > leftCheck.distance)
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = rightCheck ? rightCheck.distance : Mathf.Infinity;
+            float left = leftCheck ? leftCheck.distance : Mathf.Infinity;
+            if (right > left)
             {
                 avoidDir = 0;
             }
 
-            if (leftCheck.distance > rightCheck.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

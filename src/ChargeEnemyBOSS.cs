@@ -77,10 +77,9 @@ public class ChargeEnemyBOSS : MonoBehaviour
         {
             lineOfSight = true;
         }
-        else
-        {
-            InvokeRepeating("CastRays", 0, 0.05f);
-        }
+
+        // Rays run in every state, since each state sets ghostEnemy; a ghost skips the sight check.
+        InvokeRepeating("CastRays", 0, 0.05f);
 
         // Runs once at time zero, so the first call moves currentStateIndex from 999 to 0 and
         // DEFAULT is applied a second time right after the UpdateState below.
@@ -171,6 +170,7 @@ public class ChargeEnemyBOSS : MonoBehaviour
 
         moveForce = bossStates[index].moveForce;
         maxVelocity = bossStates[index].maxVelocity;
+        ogMaxVelocity = maxVelocity;
         maxVelocityWhileCharge = bossStates[index].maxVelocityWhileCharge;
         chargeDistance = bossStates[index].chargeDistance;
         patrolDistance = bossStates[index].patrolDistance;
@@ -198,14 +198,14 @@ public class ChargeEnemyBOSS : MonoBehaviour
         // Short forward probe, 1.25 units, used by FixedUpdate to steer around obstacles.
         rayHit = Physics2D.Raycast(rayPos.position, rayPos.up, 1.25f, rayHitLayerMask);
 
-        if (player != null)
+        if (player != null && !ghostEnemy)
         {
             CheckLineOfSight();
         }
         else
         {
-            // With no player left, line of sight is forced true so movement keeps its patrol
-            // behaviour.
+            // A ghost sees the player through walls. With no player left, line of sight is forced
+            // true so movement keeps its patrol behaviour.
             lineOfSight = true;
         }
 
@@ -220,7 +220,7 @@ public class ChargeEnemyBOSS : MonoBehaviour
         // layers than the forward probe.
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -364,7 +364,7 @@ public class ChargeEnemyBOSS : MonoBehaviour
     IEnumerator ChargeDuration()
     {
         yield return new WaitForSeconds(chargeDuration);
-        // Restores the speed captured in Start, not the value of the current state.
+        // Restores the current state's speed, kept by UpdateState.
         maxVelocity = ogMaxVelocity;
     }
 
@@ -375,13 +375,16 @@ public class ChargeEnemyBOSS : MonoBehaviour
             RaycastHit2D rightDir = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, rayHitLayerMask);
             RaycastHit2D leftDir = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, rayHitLayerMask);
 
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = rightDir ? rightDir.distance : Mathf.Infinity;
+            float left = leftDir ? leftDir.distance : Mathf.Infinity;
             // Steers toward the side with the farther obstacle; equal distances keep the previous
             // avoidDir.
-            if (rightDir.distance > leftDir.distance)
+            if (right > left)
             {
                 avoidDir = 0;
             }
-            if (leftDir.distance > rightDir.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

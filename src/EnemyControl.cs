@@ -261,11 +261,10 @@ public class EnemyControl : MonoBehaviour
             {
                 PlayerController player = FindObjectOfType<PlayerController>();
 
-                // The check uses <=, so the heal can run when health equals maxHealth and push it
-                // 0.5 above the maximum.
+                // Heals 0.5 a kill, up to maxHealth.
                 if (player.health <= player.maxHealth)
                 {
-                    FindObjectOfType<PlayerController>().health += 0.5f;
+                    FindObjectOfType<PlayerController>().health = Mathf.Min(player.health + 0.5f, player.maxHealth);
                 }
             }
 

@@ -168,12 +168,11 @@ public class FloatingEnemy : MonoBehaviour
         }
 
         // Clamp their velocity
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if (enemyControl.stunned == true)
             {
-                // Stunned enemies are clamped to half speed, but only once they exceed the full
-                // maximum speed.
+                // Stunned enemies are clamped to half speed.
                 rb.velocity = Vector3.ClampMagnitude(rb.velocity, maxVelocity / 2);
             }
             else
@@ -192,11 +191,14 @@ public class FloatingEnemy : MonoBehaviour
                 var rightHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
                 var leftHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
+                // A ray that hits nothing reports distance 0, yet its side is the open one.
+                float right = rightHit ? rightHit.distance : Mathf.Infinity;
+                float left = leftHit ? leftHit.distance : Mathf.Infinity;
                 // The enemy steers toward the side with more open space. When both distances are
                 // equal, the previous avoidDir is kept.
-                if (rightHit.distance > leftHit.distance)
+                if (right > left)
                     avoidDir = 0;
-                if (leftHit.distance > rightHit.distance)
+                if (left > right)
                     avoidDir = 1;
             }
             else

@@ -167,7 +167,11 @@ public class FloatingEnemyBOSS : MonoBehaviour
     {
         maxVelocity = 8;
         yield return new WaitForSeconds(1);
-        maxVelocity = 4;
+        // A switch to DEFAULT meanwhile has set that state's speed, which stays.
+        if (blade)
+        {
+            maxVelocity = 4;
+        }
     }
 
     Vector3 playerPos;
@@ -221,11 +225,14 @@ public class FloatingEnemyBOSS : MonoBehaviour
                 RaycastHit2D rightDir = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
                 RaycastHit2D leftDir = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
-                if (rightDir.distance > leftDir.distance)
+                // A ray that hits nothing reports distance 0, yet its side is the open one.
+                float right = rightDir ? rightDir.distance : Mathf.Infinity;
+                float left = leftDir ? leftDir.distance : Mathf.Infinity;
+                if (right > left)
                 {
                     avoidDir = 0;
                 }
-                if (leftDir.distance > rightDir.distance)
+                if (left > right)
                 {
                     avoidDir = 1;
                 }

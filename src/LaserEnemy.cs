@@ -49,6 +49,7 @@ public class LaserEnemy : MonoBehaviour
     private Vector3 targetPos;
     private bool stunSet;
     private float ogLookSpeed;
+    private int stunReloads;
 
     private void Start()
     {
@@ -123,8 +124,8 @@ public class LaserEnemy : MonoBehaviour
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity,
             playerCheckLayerMask);
         // The ray is cast without a length limit toward the player. If it hits nothing, the
-        // collider is null.
-        if (playerCheck.collider.CompareTag("Player"))
+        // collider is null, and the player is not seen.
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -212,6 +213,7 @@ public class LaserEnemy : MonoBehaviour
             }
 
             // Coming out of a stun forces a full reload before the next shot.
+            stunReloads++;
             StartCoroutine(Reload());
         } 
 
@@ -346,7 +348,7 @@ public class LaserEnemy : MonoBehaviour
             }
         }
 
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if(enemyControl.stunned == true)
             {
@@ -410,9 +412,9 @@ public class LaserEnemy : MonoBehaviour
         // is tracking them.
         lookSpeed = 0.2f;
         yield return new WaitForSeconds(laserTime);
-        // When stunned, this cleanup is skipped because the stun branch in FixedUpdate already
-        // tore the beam down.
-        if (enemyControl.stunned == false)
+        // When stunned, or after a stun has come and gone, this cleanup is skipped because the
+        // stun branch in FixedUpdate already tore the beam down.
+        if (enemyControl.stunned == false && shooting == true)
         {
             lookSpeed = ogLookSpeed;
             laserSound.Stop();
@@ -491,11 +493,16 @@ public class LaserEnemy : MonoBehaviour
 
     private IEnumerator Reload()
     {
+        int stuns = stunReloads;
         reloading = true;
         // The reload lasts 1 / fireRate seconds, so the default 0.1 gives 10 seconds. A fireRate
         // of zero would make this infinite.
         yield return new WaitForSeconds(1 / fireRate);
-        reloading = false;
+        // A reload from before a stun ended leaves the end to the stun's full reload.
+        if (stuns == stunReloads)
+        {
+            reloading = false;
+        }
     }
 
     private void ChoseDir()
@@ -505,9 +512,12 @@ public class LaserEnemy : MonoBehaviour
             var rightHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             var leftHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
-            if (rightHit.distance > leftHit.distance)
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = rightHit ? rightHit.distance : Mathf.Infinity;
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
+            if (right > left)
                 avoidDir = 0;
-            if (leftHit.distance > rightHit.distance)
+            if (left > right)
                 avoidDir = 1;
 
             if (!dirChosen) StartCoroutine(CheckIfDirWorks());

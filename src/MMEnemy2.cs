@@ -158,14 +158,17 @@ public class MMEnemy2 : MonoBehaviour
             RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
             Debug.DrawRay(rayPos.position, -rayPos.right, Color.blue);
 
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = hitRight ? hitRight.distance : Mathf.Infinity;
+            float left = hitLeft ? hitLeft.distance : Mathf.Infinity;
             // The side with the farther hit is chosen; on equal distances the previous direction
             // is kept.
-            if (hitRight.distance > hitLeft.distance)
+            if (right > left)
             {
                 avoidDir = 0;
             }
 
-            if (hitLeft.distance > hitRight.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

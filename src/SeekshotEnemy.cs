@@ -129,7 +129,7 @@ public class SeekshotEnemy : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -222,7 +222,7 @@ public class SeekshotEnemy : MonoBehaviour
         }
 
         // Stunned enemies are capped at half speed, e.g. 2.5 when maxVelocity is 5.
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if (enemyControl.stunned)
             {
@@ -296,8 +296,11 @@ public class SeekshotEnemy : MonoBehaviour
             RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
-            if (leftHit.distance > rightHit.distance) { avoidDir = 0; } //left
-            if (rightHit.distance > leftHit.distance) { avoidDir = 1; } //right
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
+            float right = rightHit ? rightHit.distance : Mathf.Infinity;
+            if (left > right) { avoidDir = 0; } //left
+            if (right > left) { avoidDir = 1; } //right
 
             if (!dirChosen) { StartCoroutine(CheckIfDirWorks()); }
         }

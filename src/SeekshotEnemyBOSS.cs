@@ -198,7 +198,7 @@ public class SeekshotEnemyBOSS : MonoBehaviour
     void CheckLineOfSight()
     {
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity, playerCheckLayerMask);
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -318,11 +318,14 @@ public class SeekshotEnemyBOSS : MonoBehaviour
         {
             RaycastHit2D hit1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D hit2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
-            if (hit1.distance > hit2.distance)
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = hit1 ? hit1.distance : Mathf.Infinity;
+            float left = hit2 ? hit2.distance : Mathf.Infinity;
+            if (right > left)
             {
                 avoidDir = 0;
             }
-            if (hit2.distance > hit1.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

@@ -125,7 +125,7 @@ public class ShootingEnemy : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -218,7 +218,7 @@ public class ShootingEnemy : MonoBehaviour
         }
 
         // Stunned enemies are held to maxVelocity / 2.
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if (enemyControl.stunned)
             {
@@ -292,8 +292,11 @@ public class ShootingEnemy : MonoBehaviour
             RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
-            if (leftHit.distance > rightHit.distance) { avoidDir = 0; } //left
-            if (rightHit.distance > leftHit.distance) { avoidDir = 1; } //right
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
+            float right = rightHit ? rightHit.distance : Mathf.Infinity;
+            if (left > right) { avoidDir = 0; } //left
+            if (right > left) { avoidDir = 1; } //right
 
             if (!dirChosen) { StartCoroutine(CheckIfDirWorks()); }
         }

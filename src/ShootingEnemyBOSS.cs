@@ -194,7 +194,7 @@ public class ShootingEnemyBOSS : MonoBehaviour
     void CheckLineOfSight()
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -315,13 +315,15 @@ public class ShootingEnemyBOSS : MonoBehaviour
         {
             RaycastHit2D rayHitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D rayHitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
-            // Prefers the side whose wall is farther. A ray that hits nothing reports distance 0,
-            // and equal distances keep the previous side.
-            if (rayHitRight.distance > rayHitLeft.distance)
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = rayHitRight ? rayHitRight.distance : Mathf.Infinity;
+            float left = rayHitLeft ? rayHitLeft.distance : Mathf.Infinity;
+            // Prefers the side whose wall is farther; equal distances keep the previous side.
+            if (right > left)
             {
                 avoidDir = 0;
             }
-            if (rayHitLeft.distance > rayHitRight.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

@@ -159,7 +159,7 @@ public class TeleportEnemy : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -171,7 +171,7 @@ public class TeleportEnemy : MonoBehaviour
 
     void HandleTp()
     {
-        if(readyToTp == true)
+        if(readyToTp == true && enemyControl.stunned == false)
         {
             Teleport();
         }
@@ -291,7 +291,7 @@ public class TeleportEnemy : MonoBehaviour
             }
         }
 
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > maxVelocity || enemyControl.stunned)
         {
             if (enemyControl.stunned)
             {
@@ -424,8 +424,8 @@ public class TeleportEnemy : MonoBehaviour
     }
 
     /// <summary>
-    /// teleportRate is jumps per second: 1 allows one per second. readyToTp is set again at the
-    /// end, so a chase enemy jumps on the next poll.
+    /// teleportRate is jumps per second: 1 allows one per second. A chase enemy is ready again at
+    /// the end, so it jumps on the next poll; others wait for FixedUpdate's range and sight check.
     /// </summary>
     IEnumerator RefreshTeleport()
     {
@@ -433,7 +433,7 @@ public class TeleportEnemy : MonoBehaviour
         yield return new WaitForSeconds(1 / teleportRate);
         refreshing = false;
         teleporting = false;
-        readyToTp = true;
+        readyToTp = chaseEnemy;
     }
 
     IEnumerator Reload()
@@ -453,8 +453,11 @@ public class TeleportEnemy : MonoBehaviour
             RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
-            if (leftHit.distance > rightHit.distance) { avoidDir = 0; } //left
-            if (rightHit.distance > leftHit.distance) { avoidDir = 1; } //right
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
+            float right = rightHit ? rightHit.distance : Mathf.Infinity;
+            if (left > right) { avoidDir = 0; } //left
+            if (right > left) { avoidDir = 1; } //right
 
             if (!dirChosen) { StartCoroutine(CheckIfDirWorks()); }
         }

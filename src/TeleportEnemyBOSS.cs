@@ -240,7 +240,7 @@ public class TeleportEnemyBOSS : MonoBehaviour
     void CheckLineOfSight()
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -465,8 +465,9 @@ public class TeleportEnemyBOSS : MonoBehaviour
         yield return new WaitForSeconds(1f / teleportRate);
         refreshing = false;
         teleporting = false;
-        // Re-arms at once, so the next poll teleports unless FixedUpdate clears the flag first.
-        readyToTp = true;
+        // Re-arms a chase state at once, so the next poll teleports unless FixedUpdate clears the
+        // flag first; other states wait for FixedUpdate's range and sight check.
+        readyToTp = chaseEnemy;
     }
 
     IEnumerator Reload()
@@ -483,13 +484,15 @@ public class TeleportEnemyBOSS : MonoBehaviour
         {
             RaycastHit2D rayHitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D rayHitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
-            // Prefers the side whose wall is farther. A ray that hits nothing reports distance 0,
-            // and equal distances keep the previous side.
-            if (rayHitRight.distance > rayHitLeft.distance)
+            // A ray that hits nothing reports distance 0, yet its side is the open one.
+            float right = rayHitRight ? rayHitRight.distance : Mathf.Infinity;
+            float left = rayHitLeft ? rayHitLeft.distance : Mathf.Infinity;
+            // Prefers the side whose wall is farther; equal distances keep the previous side.
+            if (right > left)
             {
                 avoidDir = 0;
             }
-            if (rayHitLeft.distance > rayHitRight.distance)
+            if (left > right)
             {
                 avoidDir = 1;
             }

@@ -80,4 +80,60 @@ public class EnemyTests : GameTest
         }
         Assert.True(first != null);
     }
+
+    [Fact]
+    public void AChargeBossKeepsItsStatesTopSpeedAfterACharge()
+    {
+        PlayerController player = LoadStage();
+        var boss = Spawn("ChargeEnemyBOSS", player).GetComponent<ChargeEnemyBOSS>();
+        boss.bossStates[0].maxVelocity = 4f;
+        bool charged = false;
+        for (float t = 0f; t < 8f; t += PlayerLoop.StepSeconds)
+        {
+            PlayerLoop.Step();
+            charged |= boss.maxVelocity == boss.maxVelocityWhileCharge;
+            Assert.Contains(boss.maxVelocity, new[] { 4f, boss.maxVelocityWhileCharge });
+        }
+        Assert.True(charged);
+    }
+
+    static bool Teleports(GameObject enemy, float seconds, bool stun = false)
+    {
+        for (float t = 0f; t < seconds; t += PlayerLoop.StepSeconds)
+        {
+            if (stun) enemy.GetComponent<EnemyControl>().TakeDamage(0f, true);
+            Vector3 last = enemy.transform.position;
+            PlayerLoop.Step();
+            if ((enemy.transform.position - last).magnitude > 1f) return true;
+        }
+        return false;
+    }
+
+    [Fact]
+    public void ATeleportEnemyJumpsOnlyWithinFireDistanceAndNotWhileStunned()
+    {
+        PlayerController player = LoadStage();
+        GameObject enemy = Spawn("TeleportEnemy", player);
+        Assert.True(Teleports(enemy, 10f));
+        enemy.transform.position = player.transform.position + new Vector3(14f, 0f, 0f);
+        Assert.False(Teleports(enemy, 2.5f), "teleported from beyond fireDistance");
+        Object.Destroy(enemy);
+
+        GameObject chaser = Spawn("TeleportEnemy", player, -3.5f);
+        chaser.GetComponent<TeleportEnemy>().chaseEnemy = true;
+        Assert.True(Teleports(chaser, 10f));
+        Assert.False(Teleports(chaser, 2.5f, true), "teleported while stunned");
+    }
+
+    [Fact]
+    public void ALaserEnemyStunnedWhileFiringRecovers()
+    {
+        PlayerController player = LoadStage();
+        GameObject enemy = Spawn("LaserEnemy", player);
+        LineRenderer beam = enemy.GetComponentInChildren<LineRenderer>();
+        for (float t = 0f; !beam.enabled && t < 20f; t += PlayerLoop.StepSeconds) PlayerLoop.Step();
+        Assert.True(beam.enabled);
+        enemy.GetComponent<EnemyControl>().TakeDamage(0f, true);
+        PlayerLoop.Run(2f);
+    }
 }
