@@ -133,6 +133,7 @@ public class EnemyTests : GameTest
         LineRenderer beam = enemy.GetComponentInChildren<LineRenderer>();
         for (float t = 0f; !beam.enabled && t < 20f; t += PlayerLoop.StepSeconds) PlayerLoop.Step();
         Assert.True(beam.enabled);
+        // The stun ends before laserTime does; the beam's end must not tear it down again (no exception).
         enemy.GetComponent<EnemyControl>().TakeDamage(0f, true);
         PlayerLoop.Run(2f);
     }
