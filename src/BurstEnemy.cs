@@ -74,9 +74,8 @@ public class BurstEnemy : MonoBehaviour
         if (mainMenuEnemy)
         {
             targetUpdateRate = UnityEngine.Random.Range(1f, 3f);
-            // The repeat interval is fixed here. Later changes to targetUpdateRate in
-            // RandomizeTarget do not change how often it is called.
-            InvokeRepeating("RandomizeTarget", 0, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke("RandomizeTarget", 0f);
         }
         else
         {
@@ -99,8 +98,8 @@ public class BurstEnemy : MonoBehaviour
 
         targetPos = new Vector3(xPos, yPos, 0);
 
-        // This only updates the field. It does not reschedule the repeating call.
         targetUpdateRate = UnityEngine.Random.Range(1f, 3f);
+        Invoke("RandomizeTarget", targetUpdateRate);
     }
 
     private void CastRays()

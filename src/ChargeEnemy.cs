@@ -87,7 +87,8 @@ public class ChargeEnemy : MonoBehaviour
         if (mainMenuEnemy)
         {
             targetUpdateRate = UnityEngine.Random.Range(1f, 3f);
-            InvokeRepeating("RandomizeTarget", 0, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke("RandomizeTarget", 0f);
         }
         else
         {
@@ -122,6 +123,7 @@ public class ChargeEnemy : MonoBehaviour
         targetPos = new Vector3(xPos, yPos, 0);
 
         targetUpdateRate = UnityEngine.Random.Range(1f, 3f);
+        Invoke("RandomizeTarget", targetUpdateRate);
     }
 
     private void CastRays()

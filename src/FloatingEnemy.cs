@@ -36,9 +36,8 @@ public class FloatingEnemy : MonoBehaviour
         if (mainMenuEnemy)
         {
             targetUpdateRate = Random.Range(1.0f, 3.0f);
-            // The repeat rate is fixed when this call is made, so the new value that
-            // RandomizeTarget assigns later does not change the interval.
-            InvokeRepeating(nameof(RandomizeTarget), 0f, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke(nameof(RandomizeTarget), 0f);
         }
         else
         {
@@ -62,6 +61,7 @@ public class FloatingEnemy : MonoBehaviour
 
         targetPos = new Vector3(randomX, randomY, 0f);
         targetUpdateRate = Random.Range(1.0f, 3.0f);
+        Invoke(nameof(RandomizeTarget), targetUpdateRate);
     }
 
     private void CastRays()

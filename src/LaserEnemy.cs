@@ -74,7 +74,8 @@ public class LaserEnemy : MonoBehaviour
         if (mainMenuEnemy)
         {
             targetUpdateRate = Random.Range(1.0f, 3.0f);
-            InvokeRepeating(nameof(RandomizeTarget), 0f, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke(nameof(RandomizeTarget), 0f);
         }
         else
         {
@@ -100,6 +101,7 @@ public class LaserEnemy : MonoBehaviour
 
         targetPos = new Vector3(randomX, randomY, 0f);
         targetUpdateRate = Random.Range(1.0f, 3.0f);
+        Invoke(nameof(RandomizeTarget), targetUpdateRate);
     }
 
     private void CastRays()

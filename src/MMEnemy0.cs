@@ -29,9 +29,8 @@ public class MMEnemy0 : MonoBehaviour
         layerMask = ~layerMask;
 
         targetUpdateRate = Random.Range(1f, 3f);
-        // The repeat interval is fixed at this first random value; later changes to
-        // targetUpdateRate do not alter it.
-        InvokeRepeating("ChangeTargetPos", 0f, targetUpdateRate);
+        // Each call schedules the next after its own new random interval.
+        Invoke("ChangeTargetPos", 0f);
     }
 
     public void ChangeTargetPos()
@@ -42,6 +41,7 @@ public class MMEnemy0 : MonoBehaviour
 
         target = new Vector3(posX, posY, 0f);
         targetUpdateRate = Random.Range(1f, 3f);
+        Invoke("ChangeTargetPos", targetUpdateRate);
     }
 
     private void FixedUpdate()

@@ -75,7 +75,8 @@ public class SeekshotEnemy : MonoBehaviour
         if (mainMenuEnemy == true)
         {
             targetUpdateRate = Random.Range(1f, 3f);
-            InvokeRepeating("RandomizeTarget", 0f, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke("RandomizeTarget", 0f);
         }
         else
         {
@@ -105,6 +106,7 @@ public class SeekshotEnemy : MonoBehaviour
 
         targetPos = new Vector3(randomX, randomY, 0);
         targetUpdateRate = Random.Range(1f, 3f);
+        Invoke("RandomizeTarget", targetUpdateRate);
     }
 
 

@@ -72,7 +72,8 @@ public class ShootingEnemy : MonoBehaviour
         if(mainMenuEnemy == true)
         {
             targetUpdateRate = Random.Range(1f,3f);
-            InvokeRepeating("RandomizeTarget", 0f, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke("RandomizeTarget", 0f);
         }
         else
         {
@@ -101,6 +102,7 @@ public class ShootingEnemy : MonoBehaviour
 
         targetPos = new Vector3(randomX, randomY, 0);
         targetUpdateRate = Random.Range(1f,3f);
+        Invoke("RandomizeTarget", targetUpdateRate);
     }
     
 

@@ -90,7 +90,8 @@ public class TeleportEnemy : MonoBehaviour
         if(mainMenuEnemy == true)
         {
             targetUpdateRate = Random.Range(1f, 3f);
-            InvokeRepeating("RandomizeTarget", 0f, targetUpdateRate);
+            // Each call schedules the next after its own new random interval.
+            Invoke("RandomizeTarget", 0f);
         }
         else
         {
@@ -133,6 +134,7 @@ public class TeleportEnemy : MonoBehaviour
 
         targetPos = new Vector3(randomX, randomY, 0);
         targetUpdateRate = Random.Range(1f,3f);
+        Invoke("RandomizeTarget", targetUpdateRate);
     }
 
     void CastRays()
