@@ -407,7 +407,7 @@ public class BurstEnemyBOSS : MonoBehaviour
 
     void FixRotation()
     {
-        graphics.transform.rotation = Quaternion.Euler(0f, 0f, 0);
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     void FixedUpdate()

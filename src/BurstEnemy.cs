@@ -143,7 +143,7 @@ public class BurstEnemy : MonoBehaviour
 
     void FixRotation()
     {
-        graphics.transform.rotation = Quaternion.Euler(0, 0, 0);
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     void FixedUpdate()

@@ -74,8 +74,7 @@ public class FloatingEnemy : MonoBehaviour
 
     private void FixRotation()
     {
-        Quaternion rotation = Quaternion.Euler(0, 0, 0);
-        graphics.transform.rotation = rotation;
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     private void BladeTime()

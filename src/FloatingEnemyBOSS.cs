@@ -152,7 +152,7 @@ public class FloatingEnemyBOSS : MonoBehaviour
 
     void FixRotation()
     {
-        graphics.transform.rotation = Quaternion.Euler(0, 0, 0);
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     void BladeTime()
