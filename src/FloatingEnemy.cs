@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Random = UnityEngine.Random;
-using Object = System.Object;
 
 public class FloatingEnemy : MonoBehaviour
 {
