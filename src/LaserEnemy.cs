@@ -139,8 +139,7 @@ public class LaserEnemy : MonoBehaviour
 
     private void FixRotation()
     {
-        Quaternion rotation = Quaternion.Euler(0, 0, 0);
-        graphics.transform.rotation = rotation;
+        graphics.transform.rotation = Quaternion.identity;
     }
     private void FixedUpdate()
     {

@@ -310,7 +310,7 @@ public class LaserEnemyBOSS : MonoBehaviour
 
     void FixRotation()
     {
-        graphics.transform.rotation = Quaternion.Euler(0, 0, 0);
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     void FixedUpdate()
