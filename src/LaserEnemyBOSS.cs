@@ -343,8 +343,7 @@ public class LaserEnemyBOSS : MonoBehaviour
                 // UpdateState has already loaded the new state's lookSpeed, so passing the current
                 // value keeps it. LaserTime will not restore the old speed, because StopLaserTime
                 // sets stoppedLaser first.
-                float ogLookSpeed = lookSpeed;
-                StopLaserTime(ogLookSpeed);
+                StopLaserTime(lookSpeed);
                 return;
             }
             else 

@@ -46,10 +46,7 @@ public class MMEnemy0 : MonoBehaviour
 
     private void FixedUpdate()
     {
-        Vector3 currentTarget;
-        currentTarget = target;
-
-        Vector3 lookPos = currentTarget - transform.position;
+        Vector3 lookPos = target - transform.position;
 
         float angle = Mathf.Atan2(lookPos.y, lookPos.x) * Mathf.Rad2Deg;
         // Minus 90 because the ship's forward is its local up, while Atan2 measures from the x

@@ -56,10 +56,7 @@ public class MMEnemy1 : MonoBehaviour
 
     private void FixedUpdate()
     {
-        Vector3 currentTarget;
-        currentTarget = target;
-
-        Vector3 lookPos = currentTarget - transform.position;
+        Vector3 lookPos = target - transform.position;
 
         float angle = Mathf.Atan2(lookPos.y, lookPos.x) * Mathf.Rad2Deg;
         Quaternion targetRotation = Quaternion.Euler(0f, 0f, angle - 90);
