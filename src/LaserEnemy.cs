@@ -194,15 +194,15 @@ public class LaserEnemy : MonoBehaviour
                 shooting = false;
             }
 
-            Color a = chargeGlow1.color;
-            a.a = 0;
-            chargeGlow1.color = a;
+            Color glow1Color = chargeGlow1.color;
+            glow1Color.a = 0;
+            chargeGlow1.color = glow1Color;
 
             if (chargeGlow2 != null)
             {
-                Color b = chargeGlow2.color;
-                b.a = 0;
-                chargeGlow2.color = b;
+                Color glow2Color = chargeGlow2.color;
+                glow2Color.a = 0;
+                chargeGlow2.color = glow2Color;
             }
         }
         else if (enemyControl.stunned == false && stunSet == true)
@@ -429,15 +429,15 @@ public class LaserEnemy : MonoBehaviour
 
             StartCoroutine(Reload());
             shooting = false;
-            Color c = chargeGlow1.color;
-            c.a = 0;
-            chargeGlow1.color = c;
+            Color glow1Color = chargeGlow1.color;
+            glow1Color.a = 0;
+            chargeGlow1.color = glow1Color;
 
             if (chargeGlow2 != null)
             {
-                Color d = chargeGlow2.color;
-                d.a = 0;
-                chargeGlow2.color = d;
+                Color glow2Color = chargeGlow2.color;
+                glow2Color.a = 0;
+                chargeGlow2.color = glow2Color;
             }
         }
     }

@@ -544,14 +544,14 @@ public class LaserEnemyBOSS : MonoBehaviour
             HE2.GetComponent<FX>().Destroy();
         }
         shooting = false;
-        Color a = chargeGlow1.color;
-        a.a = 0;
-        chargeGlow1.color = a;
+        Color glow1Color = chargeGlow1.color;
+        glow1Color.a = 0;
+        chargeGlow1.color = glow1Color;
         if (chargeGlow2 != null)
         {
-            Color b = chargeGlow2.color;
-            b.a = 0f;
-            chargeGlow2.color = b;
+            Color glow2Color = chargeGlow2.color;
+            glow2Color.a = 0f;
+            chargeGlow2.color = glow2Color;
         }
     }
 
@@ -613,11 +613,11 @@ public class LaserEnemyBOSS : MonoBehaviour
     {
         if (dirChosen == false)
         {
-            RaycastHit2D hit1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            RaycastHit2D hit2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
             // A ray that hits nothing reports distance 0, yet its side is the open one.
-            float right = hit1 ? hit1.distance : Mathf.Infinity;
-            float left = hit2 ? hit2.distance : Mathf.Infinity;
+            float right = rightHit ? rightHit.distance : Mathf.Infinity;
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
             // When both distances are equal, the previous avoidDir is kept.
             if (right > left)
             {

@@ -254,8 +254,8 @@ public class PlayerHud : MonoBehaviour {
     {
         // Example: 30 experience with 120 needed gives a target fill of 0.25. If xpToNextLevel is
         // 0, the division gives infinity or NaN.
-        float fillF = SaveManager.Instance.state.xpToNextLevel; //Fill the bar base on the xpToNextLevel value
-        currentXPFill = SaveManager.Instance.state.experience / fillF;
+        float xpToNextLevel = SaveManager.Instance.state.xpToNextLevel; //Fill the bar base on the xpToNextLevel value
+        currentXPFill = SaveManager.Instance.state.experience / xpToNextLevel;
 
         if (currentXPFill != xpBar.fillAmount) //Check that the bar fill is not the same value as the current xp fill
         {
