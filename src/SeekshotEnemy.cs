@@ -295,14 +295,14 @@ public class SeekshotEnemy : MonoBehaviour
     {
         if (!dirChosen)
         {
-            RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
             // A ray that hits nothing reports distance 0, yet its side is the open one.
-            float left = leftHit ? leftHit.distance : Mathf.Infinity;
             float right = rightHit ? rightHit.distance : Mathf.Infinity;
-            if (left > right) { avoidDir = 0; } //left
-            if (right > left) { avoidDir = 1; } //right
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
+            if (right > left) { avoidDir = 0; } //right
+            if (left > right) { avoidDir = 1; } //left
 
             if (!dirChosen) { StartCoroutine(CheckIfDirWorks()); }
         }

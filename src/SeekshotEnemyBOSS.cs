@@ -316,11 +316,11 @@ public class SeekshotEnemyBOSS : MonoBehaviour
     {
         if(dirChosen == false)
         {
-            RaycastHit2D hit1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            RaycastHit2D hit2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
             // A ray that hits nothing reports distance 0, yet its side is the open one.
-            float right = hit1 ? hit1.distance : Mathf.Infinity;
-            float left = hit2 ? hit2.distance : Mathf.Infinity;
+            float right = rightHit ? rightHit.distance : Mathf.Infinity;
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
             if (right > left)
             {
                 avoidDir = 0;
