@@ -20,9 +20,7 @@ public class StageColorController : MonoBehaviour
     private void Update()
     {
         // Looked up every frame so a tint set elsewhere on the tilemap is followed live.
-        Tilemap gridController = grid.GetComponent<Tilemap>();
-
-        Color color = gridController.color;
+        Color color = grid.GetComponent<Tilemap>().color;
 
         bgMat.color = color;
 
