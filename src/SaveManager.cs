@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Xml;
-using System.Xml.Serialization; // Needs System.XML in bracket solver whose library is named System.Xml
+using System.Xml.Serialization; // Needs the System.Xml library
 using System.IO; // Needs the System.IO import for the StringWriters and StringReaders
 using UnityEngine.SceneManagement;
 
