@@ -485,7 +485,7 @@ public class StoreControl : MonoBehaviour
             {
                 if (selectedWeaponIndex != i)
                 {
-                    weaponButtons[i].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                    weaponButtons[i].button.gameObject.transform.localScale = Vector3.one;
                 }
             }
             // The selected index must be within the array, or this line throws.
@@ -504,7 +504,7 @@ public class StoreControl : MonoBehaviour
                     // The equipped item's button is left at its current scale rather than reset.
                     if (i != SaveManager.Instance.state.equipedTrailIndex)
                     {
-                        trailButtons[i].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                        trailButtons[i].button.gameObject.transform.localScale = Vector3.one;
                     }
                 }
             }
@@ -522,7 +522,7 @@ public class StoreControl : MonoBehaviour
                 {
                     if(i != SaveManager.Instance.state.equipedShipIndex)
                     {
-                        shipButtons[i].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                        shipButtons[i].button.gameObject.transform.localScale = Vector3.one;
                     }
                 }
             }
@@ -540,7 +540,7 @@ public class StoreControl : MonoBehaviour
                 {
                     if(i != SaveManager.Instance.state.equipedAbilityIndex)
                     {
-                        abilityButtons[i].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                        abilityButtons[i].button.gameObject.transform.localScale = Vector3.one;
                     }
                 }
             }
@@ -558,7 +558,7 @@ public class StoreControl : MonoBehaviour
                 {
                     if(i != SaveManager.Instance.state.equipedTowerIndex)
                     { 
-                        towerButtons[i].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                        towerButtons[i].button.gameObject.transform.localScale = Vector3.one;
                     }
                 }
             }
@@ -588,7 +588,7 @@ public class StoreControl : MonoBehaviour
         {
             SaveManager.Instance.UnlockWeapon(selectedWeaponIndex);
 
-            weaponButtons[selectedWeaponIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            weaponButtons[selectedWeaponIndex].button.gameObject.transform.localScale = Vector3.one;
             weaponButtons[selectedWeaponIndex].buttonImage.sprite = equipedSprite;
             weaponButtons[selectedWeaponIndex].price.text = string.Empty;
             weaponButtons[selectedWeaponIndex].price.GetComponentInChildren<Image>().enabled = false;
@@ -601,7 +601,7 @@ public class StoreControl : MonoBehaviour
         {
             SaveManager.Instance.UnlockTrail(selectedTrailIndex);
 
-            trailButtons[selectedTrailIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            trailButtons[selectedTrailIndex].button.gameObject.transform.localScale = Vector3.one;
             trailButtons[selectedTrailIndex].buttonImage.sprite = equipedSprite;
             trailButtons[selectedTrailIndex].price.text = string.Empty;
             trailButtons[selectedTrailIndex].price.GetComponentInChildren<Image>().enabled = false;
@@ -612,7 +612,7 @@ public class StoreControl : MonoBehaviour
         {
             SaveManager.Instance.UnlockShip(selectedShipIndex);
 
-            shipButtons[selectedShipIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            shipButtons[selectedShipIndex].button.gameObject.transform.localScale = Vector3.one;
             shipButtons[selectedShipIndex].buttonImage.sprite = equipedSprite;
             shipButtons[selectedShipIndex].price.text = string.Empty;
             shipButtons[selectedShipIndex].price.GetComponentInChildren<Image>().enabled = false;
@@ -623,7 +623,7 @@ public class StoreControl : MonoBehaviour
         {
             SaveManager.Instance.UnlockAbility(selectedAbilityIndex);
 
-            abilityButtons[selectedAbilityIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            abilityButtons[selectedAbilityIndex].button.gameObject.transform.localScale = Vector3.one;
             abilityButtons[selectedAbilityIndex].buttonImage.sprite = equipedSprite;
             abilityButtons[selectedAbilityIndex].price.text = string.Empty;
             abilityButtons[selectedAbilityIndex].price.GetComponentInChildren<Image>().enabled = false;
@@ -635,7 +635,7 @@ public class StoreControl : MonoBehaviour
         {
             SaveManager.Instance.UnlockTower(selectedTowerIndex);
 
-            towerButtons[selectedTowerIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            towerButtons[selectedTowerIndex].button.gameObject.transform.localScale = Vector3.one;
             towerButtons[selectedTowerIndex].buttonImage.sprite = equipedSprite;
             towerButtons[selectedTowerIndex].price.text = string.Empty;
             towerButtons[selectedTowerIndex].price.GetComponentInChildren<Image>().enabled = false;
@@ -660,19 +660,19 @@ public class StoreControl : MonoBehaviour
         switch (itemTypeToBuy)
         {
             case "W":
-                weaponButtons[selectedWeaponIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                weaponButtons[selectedWeaponIndex].button.gameObject.transform.localScale = Vector3.one;
                 break;
             case "Tr":
-                trailButtons[selectedTrailIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                trailButtons[selectedTrailIndex].button.gameObject.transform.localScale = Vector3.one;
                 break;
             case "S":
-                shipButtons[selectedShipIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                shipButtons[selectedShipIndex].button.gameObject.transform.localScale = Vector3.one;
                 break;
             case "A":
-                abilityButtons[selectedAbilityIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                abilityButtons[selectedAbilityIndex].button.gameObject.transform.localScale = Vector3.one;
                 break;
             case "To":
-                towerButtons[selectedTowerIndex].button.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                towerButtons[selectedTowerIndex].button.gameObject.transform.localScale = Vector3.one;
                 break;
         }
 

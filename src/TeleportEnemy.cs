@@ -154,7 +154,7 @@ public class TeleportEnemy : MonoBehaviour
 
     void FixRotation()
     {
-        graphics.transform.rotation = Quaternion.Euler(0,0,0);
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     void CheckLineOfSight()
@@ -379,7 +379,7 @@ public class TeleportEnemy : MonoBehaviour
                 // Chase enemies arrive at rest, already facing the player.
                 if (chaseEnemy == true)
                 {
-                    rb.velocity = new Vector3(0,0,0);
+                    rb.velocity = Vector3.zero;
                     FacePlayer();
                 }
             }

@@ -234,7 +234,7 @@ public class TeleportEnemyBOSS : MonoBehaviour
 
     void FixRotation()
     {
-        graphics.transform.rotation = Quaternion.Euler(0, 0, 0);
+        graphics.transform.rotation = Quaternion.identity;
     }
 
     void CheckLineOfSight()
@@ -413,7 +413,7 @@ public class TeleportEnemyBOSS : MonoBehaviour
                 if (chaseEnemy)
                 {
                     // Clears momentum so the charge starts from rest at the new spot.
-                    rb.velocity = new Vector3(0, 0, 0);
+                    rb.velocity = Vector3.zero;
                     FacePlayer();
                 }
             }
