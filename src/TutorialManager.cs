@@ -85,7 +85,7 @@ public class TutorialManager : MonoBehaviour
         hintText.text = "现在你知道如何控制你的飞机，那试着消灭一些目标吧!";
         StartCoroutine(SpawnTargets(firstTargetPositions));
 
-        yield return new WaitUntil(() => { bool check = true; return allTargetsDestroyed == check; });
+        yield return new WaitUntil(() => allTargetsDestroyed);
 
         hintText.text = "干得好!";
         yield return new WaitForSeconds(2);
@@ -102,7 +102,7 @@ public class TutorialManager : MonoBehaviour
         hintText.text = "试着用你的新武器消灭更多的目标!";
         StartCoroutine(SpawnTargets(secondTargetPositions));
 
-        yield return new WaitUntil(() => { bool check = true; return allTargetsDestroyed == check; });
+        yield return new WaitUntil(() => allTargetsDestroyed);
 
         hintText.text = "真棒!";
         yield return new WaitForSeconds(2);
@@ -120,13 +120,13 @@ public class TutorialManager : MonoBehaviour
 
         hintText.text = "点击特殊能力按钮，试着消灭更多的目标!";
         // Waits for the ability to be used before the third wave appears.
-        yield return new WaitUntil(() => { bool check = true; return FindObjectOfType<AbilityManager>().abilityActive == check;});
+        yield return new WaitUntil(() => FindObjectOfType<AbilityManager>().abilityActive);
         specialAbilityHint.SetActive(false);
 
         allTargetsDestroyed = false;
         StartCoroutine(SpawnTargets(thirdTargetPositions));
 
-        yield return new WaitUntil(() => { bool check = true; return allTargetsDestroyed == check; });
+        yield return new WaitUntil(() => allTargetsDestroyed);
 
         hintText.text = "干得好!";
         yield return new WaitForSeconds(2);
@@ -149,7 +149,7 @@ public class TutorialManager : MonoBehaviour
         allTargetsDestroyed = false;
         StartCoroutine(SpawnTargets(fourthTargetPositions));
 
-        yield return new WaitUntil(() => { bool check = true; return allTargetsDestroyed == check; });
+        yield return new WaitUntil(() => allTargetsDestroyed);
 
         hintText.text = "很酷，对吧?";
         yield return new WaitForSeconds(2);
