@@ -447,7 +447,7 @@ public class TeleportEnemyBOSS : MonoBehaviour
         for (int i = 0; i < firePoints.Count; i++)
         {
             Instantiate(shootEffect, firePoints[i].position + new Vector3(0f, 0f, 0.1f), Quaternion.identity);
-            GameObject newBullet = Instantiate(p, firePoints[i].position, firePoints[i].rotation);
+            Instantiate(p, firePoints[i].position, firePoints[i].rotation);
             // The check comes after spawning, so the first fire point always fires even during a
             // phase switch.
             if (switchingStates)

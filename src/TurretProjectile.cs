@@ -102,7 +102,7 @@ public class TurretProjectile : MonoBehaviour
     private void OnCollisionEnter2D(Collision2D collision)
     {
         // Stored so Hit can place its effect at the contact rather than the projectile's centre.
-        impactPosition = (Vector2) collision.contacts[0].point;
+        impactPosition = collision.contacts[0].point;
 
         if (collision.collider.CompareTag("Enemy"))
         {
