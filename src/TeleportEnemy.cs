@@ -57,8 +57,8 @@ public class TeleportEnemy : MonoBehaviour
 
     bool teleporting;
     bool readyToTp;
-    int txm;
-    int tym;
+    int xSign;
+    int ySign;
     Vector3 lastPlayerPos;
 
     int avoidDir;
@@ -190,9 +190,9 @@ public class TeleportEnemy : MonoBehaviour
             
         }
 
-        Vector3 pos = playerPos - transform.position;
+        Vector3 dir = playerPos - transform.position;
 
-        float angle = Mathf.Atan2(pos.y, pos.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         Quaternion rotation = Quaternion.Euler(0, 0, angle - 90f);
 
         transform.rotation = rotation;
@@ -200,28 +200,28 @@ public class TeleportEnemy : MonoBehaviour
 
     void FixedUpdate()
     {
-        Vector3 pos = new Vector3();
+        Vector3 dir = new Vector3();
         if (player != null)
         {
             playerPos = player.transform.position;
-            pos = playerPos - transform.position;
+            dir = playerPos - transform.position;
         }
         else
         {
             if(mainMenuEnemy == true)
             {
-                pos = targetPos - transform.position;
+                dir = targetPos - transform.position;
             }
             if(mainMenuEnemy == false)
             {
-                pos = playerPos - transform.position;
+                dir = playerPos - transform.position;
             }
         }
 
         /* ANIMATIONS*/
         if(chaseEnemy == false)
         {
-            float angle = Mathf.Atan2(pos.y, pos.x) * Mathf.Rad2Deg;
+            float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
             Quaternion rotation = Quaternion.Euler(0, 0, angle - 90f);
 
             transform.rotation = Quaternion.Lerp(transform.rotation, rotation, lookSpeed * Time.deltaTime);
@@ -242,7 +242,7 @@ public class TeleportEnemy : MonoBehaviour
         {
             // Non-chase enemies may teleport only within fireDistance. Beyond it, readyToTp keeps
             // whatever value it last had.
-            if (pos.magnitude <= fireDistance && chaseEnemy == false)
+            if (dir.magnitude <= fireDistance && chaseEnemy == false)
             {
                 if (refreshing == false && lineOfSight == true)
                 {
@@ -266,7 +266,7 @@ public class TeleportEnemy : MonoBehaviour
             }
 
 
-            if (pos.magnitude <= patrolDistance && lineOfSight)
+            if (dir.magnitude <= patrolDistance && lineOfSight)
             {
                 rb.AddRelativeForce((Vector2.up * -moveForce)/3, ForceMode2D.Impulse);
             }
@@ -312,25 +312,25 @@ public class TeleportEnemy : MonoBehaviour
         if(teleporting == false)
         {
             //find tp position
-            int xdec = Random.Range(0,2);
-            int ydec = Random.Range(0,2);
+            int xRoll = Random.Range(0,2);
+            int yRoll = Random.Range(0,2);
 
-            switch(xdec)
+            switch(xRoll)
             {
                 case 0:
-                    txm = 1;
+                    xSign = 1;
                     break;
                 case 1:
-                    txm = -1;
+                    xSign = -1;
                     break;
             }
-            switch(ydec)
+            switch(yRoll)
             {
                 case 0:
-                    tym = 1;
+                    ySign = 1;
                     break;
                 case 1:
-                    tym = -1;
+                    ySign = -1;
                     break;
             }
             // If the player is gone, the previous lastPlayerPos is used.
@@ -340,19 +340,19 @@ public class TeleportEnemy : MonoBehaviour
             }
 
 
-            Vector3 newTransform;
+            Vector3 newPosition;
             if(chaseEnemy == false)
             {
                 // x lands 0.5..1 × patrolDistance toward the chosen side; y uses -0.5..1 and can
-                // cross to the other side. With patrolDistance 4 and txm 1, x is 2..4 right of the
+                // cross to the other side. With patrolDistance 4 and xSign 1, x is 2..4 right of the
                 // player.
-                newTransform = new Vector3(lastPlayerPos.x + Random.Range(0.5f,1f)*patrolDistance*txm, lastPlayerPos.y + Random.Range(-0.5f,1f)*patrolDistance*tym, 0);
+                newPosition = new Vector3(lastPlayerPos.x + Random.Range(0.5f,1f)*patrolDistance*xSign, lastPlayerPos.y + Random.Range(-0.5f,1f)*patrolDistance*ySign, 0);
             }
             else 
             {
-                newTransform = new Vector3(lastPlayerPos.x + Random.Range(0.5f,1f)*chargeDistance*txm, lastPlayerPos.y + Random.Range(-0.5f,1f)*chargeDistance*tym, 0);
+                newPosition = new Vector3(lastPlayerPos.x + Random.Range(0.5f,1f)*chargeDistance*xSign, lastPlayerPos.y + Random.Range(-0.5f,1f)*chargeDistance*ySign, 0);
             }
-            if(CheckIfCanTeleport(newTransform))
+            if(CheckIfCanTeleport(newPosition))
             {
                 readyToTp = false;
                 teleporting = true;
@@ -371,7 +371,7 @@ public class TeleportEnemy : MonoBehaviour
                 teleportSound.Play();
                 // teleportIn marks the spot left, teleportOut the arrival point.
                 Instantiate(teleportIn, transform.position, Quaternion.identity);
-                transform.position = newTransform;
+                transform.position = newPosition;
                 Instantiate(teleportOut, transform.position, Quaternion.identity);
                 StartCoroutine(ResetTrail());
                 StartCoroutine(RefreshTeleport());
@@ -414,13 +414,13 @@ public class TeleportEnemy : MonoBehaviour
     /// <summary>
     /// Has no cooldown of its own; callers gate it with Reload or the teleport cycle.
     /// </summary>
-    void ShootPlayer(GameObject p)
+    void ShootPlayer(GameObject projectile)
     {
         shootSound.Play();
         for (int i = 0; i < firePoints.Length; i++)
         {
             Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0f, 0.1f), Quaternion.identity);
-            GameObject curBullet = Instantiate(p, firePoints[i].position, firePoints[i].rotation);
+            GameObject curBullet = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
             curBullet.GetComponent<EnemyProjectile>().damage = enemyControl.bulletDamage;
         }
     }
@@ -452,14 +452,14 @@ public class TeleportEnemy : MonoBehaviour
     {
         if (!dirChosen)
         {
-            RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D rightHit = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D leftHit = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
             // A ray that hits nothing reports distance 0, yet its side is the open one.
-            float left = leftHit ? leftHit.distance : Mathf.Infinity;
             float right = rightHit ? rightHit.distance : Mathf.Infinity;
-            if (left > right) { avoidDir = 0; } //left
-            if (right > left) { avoidDir = 1; } //right
+            float left = leftHit ? leftHit.distance : Mathf.Infinity;
+            if (right > left) { avoidDir = 0; } //right
+            if (left > right) { avoidDir = 1; } //left
 
             if (!dirChosen) { StartCoroutine(CheckIfDirWorks()); }
         }

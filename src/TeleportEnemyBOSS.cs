@@ -70,8 +70,8 @@ public class TeleportEnemyBOSS : MonoBehaviour
     private GameObject player;
     bool teleporting;
     bool readyToTp;
-    int txm;
-    int tym;
+    int xSign;
+    int ySign;
     Vector3 lastPlayerPos;
     /// <summary>
     /// Both start true so there is no teleport or regular fire until WaitToAttack clears them.
@@ -348,20 +348,20 @@ public class TeleportEnemyBOSS : MonoBehaviour
             switch (xmOdds)
             {
                 case 0:
-                    txm = 1;
+                    xSign = 1;
                     break;
                 case 1:
-                    txm = -1;
+                    xSign = -1;
                     break;
             }
 
             switch (ymOdds)
             {
                 case 0:
-                    tym = 1;
+                    ySign = 1;
                     break;
                 case 1:
-                    tym = -1;
+                    ySign = -1;
                     break;
             }
 
@@ -378,13 +378,13 @@ public class TeleportEnemyBOSS : MonoBehaviour
             // (or -4 to 2).
             if (!chaseEnemy)
             {
-                teleportLoc = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1f) * patrolDistance * txm,
-                lastPlayerPos.y + Random.Range(-0.5f, 1f) * patrolDistance * tym, 0f);
+                teleportLoc = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1f) * patrolDistance * xSign,
+                lastPlayerPos.y + Random.Range(-0.5f, 1f) * patrolDistance * ySign, 0f);
             }
             else
             {
-                teleportLoc = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1f) * chargeDistance * txm,
-                lastPlayerPos.y + Random.Range(-0.5f, 1f) * chargeDistance * tym, 0f);
+                teleportLoc = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1f) * chargeDistance * xSign,
+                lastPlayerPos.y + Random.Range(-0.5f, 1f) * chargeDistance * ySign, 0f);
             }
 
             // A rejected spot changes no flags, so the next poll 0.05 s later tries a fresh random
@@ -441,13 +441,13 @@ public class TeleportEnemyBOSS : MonoBehaviour
         return true;
     }
 
-    private void ShootPlayer(GameObject p)
+    private void ShootPlayer(GameObject projectile)
     {
         shootSound.Play();
         for (int i = 0; i < firePoints.Count; i++)
         {
             Instantiate(shootEffect, firePoints[i].position + new Vector3(0f, 0f, 0.1f), Quaternion.identity);
-            Instantiate(p, firePoints[i].position, firePoints[i].rotation);
+            Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
             // The check comes after spawning, so the first fire point always fires even during a
             // phase switch.
             if (switchingStates)
