@@ -512,12 +512,12 @@ public class WaveSpawner : MonoBehaviour
             Debug.LogError("No Spawnpoints referenced!");
         }
 
-        Transform _sp = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)];
-        GameObject spawnedEnemy = Instantiate(_enemy, _sp.position, Quaternion.identity); //Instantiate the enemy!
+        Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)];
+        GameObject spawnedEnemy = Instantiate(_enemy, spawnPoint.position, Quaternion.identity); //Instantiate the enemy!
         spawnedEnemies.Add(spawnedEnemy);
     }
 
-    IEnumerator SpawnControlledEnemies(int numberOfEnemies, List<GameObject> enemies, List<int> enemyCounts, float tbs)
+    IEnumerator SpawnControlledEnemies(int numberOfSpawnLists, List<GameObject> enemies, List<int> enemyCounts, float spawnGap)
     {
         int currentEnemyBeingSpawned = 0;
 
@@ -532,13 +532,13 @@ public class WaveSpawner : MonoBehaviour
             if ((nextWave+1) >= waveToBeginIncreasingEnemytDifficulty)
             SaveManager.Instance.state.enemyDifficultyMult = 1 + (((nextWave + 1) - waveToBeginIncreasingEnemytDifficulty) * difficultyIncreasePerWave);
 
-            Transform _sp = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)];
-            GameObject spawnedEnemy = Instantiate(enemies[currentEnemyBeingSpawned], _sp.position, Quaternion.identity); //Instantiate the enemy!
+            Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)];
+            GameObject spawnedEnemy = Instantiate(enemies[currentEnemyBeingSpawned], spawnPoint.position, Quaternion.identity); //Instantiate the enemy!
             spawnedEnemies.Add(spawnedEnemy);
 
-            yield return new WaitForSeconds(tbs);
+            yield return new WaitForSeconds(spawnGap);
 
-            if(enemyCounts[currentEnemyBeingSpawned]-1 == i && currentEnemyBeingSpawned != numberOfEnemies - 1)
+            if(enemyCounts[currentEnemyBeingSpawned]-1 == i && currentEnemyBeingSpawned != numberOfSpawnLists - 1)
             {
                 i = -1;
                 currentEnemyBeingSpawned ++;
